@@ -1,0 +1,7 @@
+using UnityEngine;
+
+[System.Serializable]
+public class CollisionInfo {
+	public GameObject audioSource;
+	public GameObject source;
+}

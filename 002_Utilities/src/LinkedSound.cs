@@ -1,0 +1,81 @@
+using UnityEngine;
+using System.Collections;
+
+public class LinkedSound : MonoBehaviour
+{
+ public bool on;
+ public float emitterOnDelay;
+ public float emitterOffDelay;
+ public bool negateDisassembly;
+
+ public bool canOn = true;
+
+ public void OnLinkedTouch(bool onState)
+ {
+  if (!canOn)
+   return;
+
+  if (!on && onState)
+  {
+   StartCoroutine(On());
+  }
+  else if (on && !onState)
+  {
+   StartCoroutine(Off());
+  }
+ }
+
+ IEnumerator On()
+ {
+  // on is set before the delay, so repeated touches during the wait start no second coroutine.
+  if (canOn && !on)
+  {
+   on = true;
+   yield return new WaitForSeconds(emitterOnDelay);
+
+   AudioSource[] childSystems = GetComponentsInChildren<AudioSource>();
+   foreach (AudioSource go in childSystems)
+   {
+    if (go)
+    {
+     go.Play();
+    }
+   }
+  }
+ }
+
+ IEnumerator Off()
+ {
+  // Off does not stop a pending On coroutine; if that fires after this, sounds play although on is
+  // false.
+  on = false;
+  yield return new WaitForSeconds(emitterOffDelay);
+
+  AudioSource[] childSystems = GetComponentsInChildren<AudioSource>();
+  foreach (AudioSource go in childSystems)
+  {
+   if (go)
+   {
+    go.Stop();
+   }
+  }
+ }
+
+ public void OnLinkedDisassemble(DisassembleState distate)
+ {
+  if (distate != DisassembleState.Reassembled)
+  {
+   // negateDisassembly keeps sounds running after disassembly instead of silencing them; canOn is
+   // cleared afterwards so the started coroutine still proceeds past its check.
+   if (negateDisassembly)
+   {
+    StartCoroutine(On());
+   }
+   else
+   {
+    StartCoroutine(Off());
+   }
+   canOn = false;
+  }
+ }
+}

@@ -1,0 +1,10 @@
+using UnityEngine;
+
+[AddComponentMenu("SteamVR/SteamVRGripTracker")]
+public class SteamVRGripTracker : MonoBehaviour
+{
+	public SteamVRGrip[] supportGrips;	
+	public Transform pivotPoint;
+
+
+}

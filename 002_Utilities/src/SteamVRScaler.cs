@@ -1,0 +1,5 @@
+using UnityEngine;
+
+[AddComponentMenu("SteamVR/SteamVRScaler")]
+public class SteamVRScaler : MonoBehaviour {
+}

@@ -1,0 +1,7 @@
+using UnityEngine;
+
+[AddComponentMenu("SteamVR/SteamVRTableTeleporter")]
+public class SteamVRTableTeleporter : MonoBehaviour {
+
+	public Disassemble tableTop;
+}
