@@ -433,7 +433,7 @@ public class Disassemble : MonoBehaviour {
 	/// </summary>
 	public void OnDisassemble () {
 		Rigidbody rigid = GetComponent<Rigidbody> ();
-		if (disassembleState == DisassembleState.InitialState) {
+		if (disassembleState == DisassembleState.Assembled) {
 			if (GetComponent<AudioSource> () && disassembleSound) {
 				PlayOneShot (disassembleSound);
 			}
@@ -532,7 +532,7 @@ public class Disassemble : MonoBehaviour {
 			} else {
 				if (!CanDisassemble ()) {
 					Reconstrain reconstrain = GetComponent<Reconstrain> ();
-					if (reconstrain != null && reconstrain.GetCurrentConstraint() != null && reconstrain.GetCurrentConstraint().constrainCondition == Reconstrain.ReconstrainCondition.WhenFacing) {
+					if (reconstrain != null && reconstrain.GetCurrentConstraint() != null && reconstrain.GetCurrentConstraint().constrainCondition == ConstraintCondition.WhenFacing) {
 						return false;
 					}
 				}
@@ -617,7 +617,7 @@ public class Disassemble : MonoBehaviour {
 			}
 		}
 
-		if (disassembleState == DisassembleState.InitialState) {
+		if (disassembleState == DisassembleState.Assembled) {
 			OnDisassemble ();
 		}
 		
@@ -633,7 +633,7 @@ public class Disassemble : MonoBehaviour {
 	}
 	
 	public void DoDrag (Vector3 springPos) {
-		if (disassembleState == DisassembleState.InitialState || disassembleState == DisassembleState.InProgress) {
+		if (disassembleState == DisassembleState.Assembled || disassembleState == DisassembleState.InProgress) {
 			if (constrainDistance > 0) {
 				float minEndDistance = constrainMinDistance;
 				float endDistance = constrainDistance;
@@ -691,7 +691,7 @@ public class Disassemble : MonoBehaviour {
 								listener.SendMessage ("OnLinkedDisassemble", disassembleState, SendMessageOptions.DontRequireReceiver);
 							}
 						}
-					} else if (totalDistance > 0 && disassembleState == DisassembleState.InitialState) {
+					} else if (totalDistance > 0 && disassembleState == DisassembleState.Assembled) {
 						disassembleState = DisassembleState.InProgress;
 						foreach (GameObject listener in listeners) {
 							if(listener) {

@@ -52,7 +52,7 @@ public class FighterJet : MonoBehaviour {
 	public GameObject gearLever;
 	public GameObject[] canopyJettison;
 	public GameObject[] ejectionSeats;
-	public Car.CarWheel[] wheels;
+	public Train.CarWheel[] wheels;
 	public Collider flyBounds;
 	public GameObject[] rudders;
 	public GameObject[] joystickRolls;
@@ -791,7 +791,7 @@ public class FighterJet : MonoBehaviour {
 					// degrees per second. Touching down with the gear up crashes it.
 					if(transform.position.y <= minHeight) {
 						transform.rotation = Quaternion.RotateTowards(transform.rotation, originalRotation, 25 * Time.deltaTime);
-						foreach(Car.CarWheel wheel in wheels) {
+						foreach(Train.CarWheel wheel in wheels) {
 							if(wheel.wheel && wheel.wheel.GetDisassembleState() == DisassembleState.Assembled && wheel.wheel.transform.IsChildOf(transform)) {
 								// Wheel spin in degrees is the forward distance divided by radius,
 								// converted from radians.
@@ -843,7 +843,7 @@ public class FighterJet : MonoBehaviour {
 								go.SendMessage("OnLinkedRotation", Mathf.Lerp(0, controlSurfaceAngle, Time.time - takeoffTime), SendMessageOptions.DontRequireReceiver);
 							}
 						}
-						foreach(Car.CarWheel wheel in wheels) {
+						foreach(Train.CarWheel wheel in wheels) {
 							if(wheel.wheel && wheel.wheel.GetDisassembleState() == DisassembleState.Assembled && wheel.wheel.transform.IsChildOf(transform)) {
 								wheel.wheel.gameObject.transform.Rotate(wheel.rotateDirection, Vector3.Dot(relativeVelocity, forwardDirection) / wheel.radius * Mathf.Rad2Deg);
 							}

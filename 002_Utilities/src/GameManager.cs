@@ -117,7 +117,7 @@ public class GameManager {
 		// marked doNotCount are counted in neither total.
 		Disassemble[] disassembles = Object.FindObjectsOfType(typeof(Disassemble)) as Disassemble[];
 		foreach (Disassemble dis in disassembles) {
-			if (dis.GetDisassembleState() == Disassemble.DisassembleState.ReadyToDisassemble) {
+			if (dis.GetDisassembleState() == DisassembleState.Assembled) {
 				if (!dis.gameObject.activeSelf) {
 					Debug.LogError(dis.gameObject + " is inactive " + dis.gameObject.activeSelf);
 				}

@@ -181,7 +181,7 @@ public class Hoverboard : MonoBehaviour
 		canOn = false;
 		foreach (HoverboardWheel wheel in wheels)
 		{
-			if (wheel.isDriveWheel && wheel.wheel.GetDisassembleState() == DisassembleState.Whole)
+			if (wheel.isDriveWheel && wheel.wheel.GetDisassembleState() == DisassembleState.Assembled)
 			{
 				canOn = true;
 				break;
@@ -234,7 +234,7 @@ public class Hoverboard : MonoBehaviour
 				
 				foreach (HoverboardWheel wl in wheels)
 				{
-					if (wl.wheel.GetDisassembleState() == DisassembleState.Whole)
+					if (wl.wheel.GetDisassembleState() == DisassembleState.Assembled)
 					{
 						float leftFlipper = 1;
 						float rightFlipper = 1;
@@ -291,7 +291,7 @@ public class Hoverboard : MonoBehaviour
 	public void OnLinkedDisassemble(DisassembleState distate)
 	{
 		// Any state other than Whole shuts the board down, the same as a crash.
-		if(distate != DisassembleState.Whole)
+		if(distate != DisassembleState.Assembled)
 		{
 			isOn = false;
 			canOn = false;

@@ -75,7 +75,7 @@ public class LED : MonoBehaviour
 	
 	public void OnLinkedDisassemble( DisassembleState distate )
 	{
-		if( distate != DisassembleState.Whole )
+		if( distate != DisassembleState.Assembled )
 		{
 			// On() runs before canOn is cleared. Swapping these steps would keep a negated LED
 			// dark.

@@ -73,7 +73,7 @@ public class LEDColor : MonoBehaviour
 	
 	public void OnLinkedDisassemble( DisassembleState distate )
 	{
-		if( distate != DisassembleState.Whole )
+		if( distate != DisassembleState.Assembled )
 		{
 			// Forces the off colours, then blocks any further switching.
 			Off();

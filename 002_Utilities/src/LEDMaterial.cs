@@ -81,7 +81,7 @@ public class LEDMaterial : MonoBehaviour
 	
 	public void OnLinkedDisassemble( DisassembleState distate )
 	{
-		if( distate != DisassembleState.Whole )
+		if( distate != DisassembleState.Assembled )
 		{
 			Off();
 			canOn = false;

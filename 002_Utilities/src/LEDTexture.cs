@@ -85,7 +85,7 @@ public class LEDTexture : MonoBehaviour
 	
 	public void OnLinkedDisassemble( DisassembleState distate )
 	{
-		if( distate != DisassembleState.Whole )
+		if( distate != DisassembleState.Assembled )
 		{
 			Off();
 			canOn = false;

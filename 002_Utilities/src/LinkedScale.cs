@@ -31,7 +31,7 @@ public class LinkedScale : MonoBehaviour
  public void OnLinkedDisassemble(DisassembleState distate)
  {
   // Any state other than Reassembled freezes the scale permanently.
-  if (distate != DisassembleState.Reassembled)
+  if (distate != DisassembleState.Assembled)
   {
    canOn = false;
   }

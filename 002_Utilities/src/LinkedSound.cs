@@ -63,7 +63,7 @@ public class LinkedSound : MonoBehaviour
 
  public void OnLinkedDisassemble(DisassembleState distate)
  {
-  if (distate != DisassembleState.Reassembled)
+  if (distate != DisassembleState.Assembled)
   {
    // negateDisassembly keeps sounds running after disassembly instead of silencing them; canOn is
    // cleared afterwards so the started coroutine still proceeds past its check.

@@ -93,7 +93,7 @@ public class Toaster : MonoBehaviour {
 	}
 
 	public void OnLinkedDisassemble(DisassembleState distate) {
-		if(distate != DisassembleState.Unassembled) {
+		if(distate != DisassembleState.Assembled) {
 			PopToaster();
 		}
 	}

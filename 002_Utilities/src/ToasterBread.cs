@@ -77,7 +77,7 @@ public class ToasterBread : MonoBehaviour {
 	}
 
 	public void OnLinkedDisassemble(DisassembleState distate) {
-		if(distate != DisassembleState.Unassembled) {
+		if(distate != DisassembleState.Assembled) {
 			isOn = false;
 			canOn = false;
 		}

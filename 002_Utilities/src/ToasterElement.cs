@@ -62,7 +62,7 @@ public class ToasterElement : MonoBehaviour {
 	}
 
 	public void OnLinkedDisassemble(DisassembleState distate) {
-		if(distate != DisassembleState.Unassembled) {
+		if(distate != DisassembleState.Assembled) {
 			// Switching off before clearing canOn lets the fade-out still run.
 			OnLinkedTouch(false);
 			canOn = false;

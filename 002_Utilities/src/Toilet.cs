@@ -79,7 +79,7 @@ public class Toilet : MonoBehaviour {
 		float volume = cistern.volume;
 		// While the float ball is attached the arm follows the level and the inlet opens by the
 		// missing volume, shutting once the cistern is full.
-		if (floatBall.GetComponent<Disassemble>().GetDisassembleState()==DisassembleState.Unassembled) {
+		if (floatBall.GetComponent<Disassemble>().GetDisassembleState()==DisassembleState.Assembled) {
 			floatArm.SendMessage("OnLinkedMovement", volume, SendMessageOptions.DontRequireReceiver);
 			tap.SendMessage("OnLinkedRotation", cistern.maxVolume-volume, SendMessageOptions.DontRequireReceiver);
 		}

@@ -77,7 +77,7 @@ public class Train : MonoBehaviour {
 		// prerequisite. Once false, this method returns at the top and never resets it.
 		canOn = false;
 		foreach (CarWheel wheel in wheels) {
-			if (wheel.isDriveWheel && wheel.wheel.GetDisassembleState()==DisassembleState.Unassembled) {
+			if (wheel.isDriveWheel && wheel.wheel.GetDisassembleState()==DisassembleState.Assembled) {
 				canOn = true;
 			}
 		}
@@ -122,7 +122,7 @@ public class Train : MonoBehaviour {
 				}
 				transform.Translate(relativeVelocity, Space.Self);
 				foreach (CarWheel wheel in wheels) {
-					if (wheel.wheel.GetDisassembleState()==DisassembleState.Unassembled) {
+					if (wheel.wheel.GetDisassembleState()==DisassembleState.Assembled) {
 						// Spin in degrees equals distance over radius; moving 0.1 with radius 0.05
 						// turns a wheel about 115 degrees, signed by direction of travel.
 						wheel.wheel.gameObject.transform.Rotate(wheel.rotateDirection, Mathf.Sign(Vector3.Dot(forwardDirection,relativeVelocity))*relativeVelocity.magnitude/wheel.radius*Mathf.Rad2Deg);

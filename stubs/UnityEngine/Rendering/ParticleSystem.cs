@@ -1,0 +1,99 @@
+// Stand-in for the engine's ParticleSystem (with its main and collision modules) and the legacy
+// ParticleEmitter: they hold their settings and play state in game time; no particles are made.
+using System;
+
+namespace UnityEngine {
+	public class ParticleSystem : Component {
+		float durationValue = 5f;
+		bool collisionEnabled;
+		[NonSerialized] bool playing;
+		[NonSerialized] bool paused;
+		[NonSerialized] bool played;
+		[NonSerialized] float startTime;
+		[NonSerialized] float heldTime;
+
+		/// <summary>A view of the system's main settings; changes through it change the system.</summary>
+		public struct MainModule {
+			readonly ParticleSystem system;
+
+			internal MainModule(ParticleSystem system) {
+				this.system = system;
+			}
+
+			public float duration {
+				get { return system.durationValue; }
+				set { system.durationValue = value; }
+			}
+		}
+
+		/// <summary>A view of the system's collision settings; changes through it change the system.</summary>
+		public struct CollisionModule {
+			readonly ParticleSystem system;
+
+			internal CollisionModule(ParticleSystem system) {
+				this.system = system;
+			}
+
+			public bool enabled {
+				get { return system.collisionEnabled; }
+				set { system.collisionEnabled = value; }
+			}
+		}
+
+		public MainModule main {
+			get { return new MainModule(this); }
+		}
+
+		public CollisionModule collision {
+			get { return new CollisionModule(this); }
+		}
+
+		public float startLifetime { get; set; } = 5f;
+
+		public bool isPlaying {
+			get { return playing; }
+		}
+
+		/// <summary>Seconds of playback: the game time since Play while playing, else where it stopped.</summary>
+		public float time {
+			get { return playing ? Time.time - startTime : heldTime; }
+		}
+
+		/// <summary>Starts playing from the beginning, or from where Simulate left it; nothing while already playing.</summary>
+		public void Play() {
+			if (playing)
+				return;
+			startTime = Time.time - (paused ? heldTime : 0f);
+			playing = true;
+			paused = false;
+			played = true;
+		}
+
+		public void Stop() {
+			if (playing)
+				heldTime = Time.time - startTime;
+			playing = false;
+			paused = false;
+		}
+
+		/// <summary>Fast-forwards a restarted system by t seconds and leaves it paused there.</summary>
+		public void Simulate(float t) {
+			playing = false;
+			paused = true;
+			heldTime = t;
+		}
+
+		/// <summary>True while playing, while paused with particles left, or within duration + startLifetime after Play.</summary>
+		public bool IsAlive() {
+			if (playing)
+				return true;
+			if (paused)
+				return heldTime < durationValue + startLifetime;
+			return played && Time.time - startTime < durationValue + startLifetime;
+		}
+	}
+
+	public class ParticleEmitter : Component {
+		public bool emit { get; set; } = true;
+	}
+}

@@ -1,0 +1,37 @@
+using System;
+using System.Reflection;
+using UnityEngine;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+/// <summary>
+/// Each test starts from a fresh world: no objects, clocks at zero, empty PlayerPrefs and a GameManager
+/// that has read them, as at a new start of the game. A test fails on any error the game logs.
+/// </summary>
+public abstract class GameTest : IDisposable {
+	protected GameTest() {
+		Host.Reset();
+		PlayerPrefs.DeleteAll();
+		FreshGameManager();
+	}
+
+	public virtual void Dispose() {
+		Assert.Equal(0, Host.errors);
+	}
+
+	/// <summary>A GameManager built as at a new start of the game, reading what PlayerPrefs hold now.</summary>
+	protected static GameManager FreshGameManager() {
+		GameManager gm = (GameManager)Activator.CreateInstance(typeof(GameManager), true);
+		typeof(GameManager).GetField("Instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, gm);
+		return gm;
+	}
+
+	/// <summary>A part as a level holds it: a Disassemble with a mesh of the given vertex count.</summary>
+	protected static Disassemble Part(string name, int vertices) {
+		GameObject go = new GameObject(name);
+		go.AddComponent<MeshFilter>().sharedMesh = new Mesh { vertices = new Vector3[vertices] };
+		go.AddComponent<BoxCollider>();
+		return go.AddComponent<Disassemble>();
+	}
+}
