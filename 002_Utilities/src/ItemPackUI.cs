@@ -6,4 +6,13 @@ using UnityEngine;
 /// </summary>
 [AddComponentMenu("UI/ItemPackUI")]
 public class ItemPackUI : BaseUI {
+	/// <summary>
+	/// Loads the chosen level behind a loading screen, as LevelUI.OnReload does.
+	/// </summary>
+	public void OnLoadLevel(string levelName) {
+		GameObject loadingScreenObj = (GameObject)Instantiate(loadingScreen, Vector3.zero, Quaternion.identity);
+		LoadingUI loadingUI = loadingScreenObj.GetComponent<LoadingUI>();
+		loadingUI.SetLoadingLevel(levelName);
+		loadingUI.PushActiveGUI(gameObject, loadingScreenObj);
+	}
 }

@@ -92,6 +92,7 @@ public class LevelUI : BaseUI
     {        
         print("Load level " + level);
         GameManager.GetInstance().OnLoadLevel(level);
+        GameManager.GetInstance().EnableTimer(true);
         GameObject titleUI = MainMenuUI.Instance;
         if(titleUI)
         {

@@ -46,7 +46,7 @@ public class LoaderUI : BaseUI
 
     void Start()
     {
-
+        statusText = GetComponentInChildren<Text>().gameObject;
     }
 
     public void CheckOBB()

@@ -27,7 +27,8 @@ public class LoadingUI : BaseUI
 	// Update is called once per frame
 	void Update () 
     {
-        if(progressBar)
+        // loadProgress is set only once BaseUI's coroutine has started the load, at the end of a frame.
+        if(progressBar && (useOwnProgress || loadProgress != null))
         {
             // Scene loading reports at most 0.9 until activation, so scaling by 0.9 keeps the bar
             // short of full.

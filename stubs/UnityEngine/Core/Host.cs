@@ -35,6 +35,14 @@ namespace UnityEngine {
 			SceneManager.Load(name);
 		}
 
+		/// <summary>The application gains or loses focus: every active script hears OnApplicationFocus.</summary>
+		public static void Focus(bool focus) {
+			foreach (MonoBehaviour mb in Scripts()) {
+				if (!mb.destroyed && mb.gameObject.activeInHierarchy)
+					Messages.Call(mb, "OnApplicationFocus", focus, true);
+			}
+		}
+
 		public static void RegisterResource(string path, Object asset) {
 			Resources.assets[path] = asset;
 		}

@@ -198,7 +198,7 @@ namespace UnityEngine {
 		static void CopyFields(object from, object to, Dictionary<Object, Object> map, bool allFields) {
 			for (Type t = from.GetType(); t != null && t != typeof(Object) && t != typeof(Component) && t != typeof(Transform); t = t.BaseType) {
 				foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly)) {
-					if (f.IsNotSerialized || f.IsLiteral || (!allFields && !IsSerialized(f)))
+					if (f.IsDefined(typeof(NonSerializedAttribute), false) || f.IsLiteral || (!allFields && !IsSerialized(f)))
 						continue;
 					f.SetValue(to, CloneValue(f.GetValue(from), map));
 				}
@@ -206,7 +206,7 @@ namespace UnityEngine {
 		}
 
 		internal static bool IsSerialized(FieldInfo f) {
-			if (f.IsNotSerialized || f.IsInitOnly || f.IsLiteral)
+			if (f.IsDefined(typeof(NonSerializedAttribute), false) || f.IsInitOnly || f.IsLiteral)
 				return false;
 			return f.IsPublic || f.IsDefined(typeof(SerializeField), true) || f.DeclaringType.Assembly == typeof(Object).Assembly;
 		}
@@ -231,7 +231,7 @@ namespace UnityEngine {
 					copy.Add(CloneValue(item, map));
 				return copy;
 			}
-			if (type.IsClass && type.IsSerializable && !(value is string) && !(value is Delegate)) {
+			if (type.IsClass && type.IsDefined(typeof(SerializableAttribute), false) && !(value is string) && !(value is Delegate)) {
 				object copy = Activator.CreateInstance(type, true);
 				CopyFields(value, copy, map, true);
 				return copy;
