@@ -50,6 +50,7 @@ public class AutoDisassembler : MonoBehaviour {
 				dragTrackerObj.transform.position = dragPos;
 				if(!dis.StartDrag(dragPos)){
 					Debug.LogError(dis.gameObject.name + " cannot drag");
+					continue;
 				}
 				dragDirection = Vector3.up;
 				StartCoroutine(DragObject(dis));

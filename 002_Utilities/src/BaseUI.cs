@@ -83,8 +83,7 @@ public class BaseUI : MonoBehaviour {
 	/// </summary>
 	public void PushGUI(GameObject oldGui, GameObject newGui){
 		if(oldGui) {
-			previousGui = oldGui;
-			previousGui.SetActive(false);
+			oldGui.SetActive(false);
 		}
 		GameObject go = Instantiate(newGui, Vector3.zero, Quaternion.identity) as GameObject;
 		go.SendMessage("InitGUI", null, SendMessageOptions.DontRequireReceiver);
@@ -102,8 +101,7 @@ public class BaseUI : MonoBehaviour {
 	/// </summary>
 	public void PushActiveGUI(GameObject oldGui, GameObject newActiveGui){
 		if(oldGui) {
-			previousGui = oldGui;
-			previousGui.SetActive(false);
+			oldGui.SetActive(false);
 		}
 		newActiveGui.GetComponent<BaseUI>().previousGui = oldGui;
 		newActiveGui.SetActive(true);

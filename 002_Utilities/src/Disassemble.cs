@@ -290,7 +290,7 @@ public class Disassemble : MonoBehaviour {
 					// through OnJointBreak.
 					if (joint.connectedBody == rigid) {
 						joint.connectedBody = null;
-						disTransform.gameObject.SendMessage ("OnJointBreak", SendMessageOptions.DontRequireReceiver);
+						disTransform.gameObject.SendMessage ("OnJointBreak", joint.breakForce, SendMessageOptions.DontRequireReceiver);
 						Destroy (joint);
 					}
 				}
@@ -334,7 +334,7 @@ public class Disassemble : MonoBehaviour {
 		// of 0.5 to 1 times bomb.power. For example, power 10 and mass 2 gives a force between 10
 		// and 20.
 		float forceAmount = Random.Range (0.5f * bomb.power * rigid.mass, bomb.power * rigid.mass);
-		rigid.AddExplosionForce (forceAmount, bomb.explosionPos, bomb.radius, bomb.under);
+		rigid.AddExplosionForce (forceAmount, bomb.transform.TransformPoint (bomb.explosionPos), bomb.radius, bomb.under);
 		rigid.constraints = RigidbodyConstraints.None;
 
 		disassembleState = DisassembleState.Disassembled;
@@ -913,9 +913,15 @@ public class Disassemble : MonoBehaviour {
 	}
 
 	public void SetProgressTransformPosition (Vector3 pos) {
+		if (progressTransform) {
+			progressTransform.position = pos;
+		}
 	}
 
 	public void SetConvex () {
+		foreach (MeshCollider meshCollider in GetComponentsInChildren<MeshCollider> ()) {
+			meshCollider.convex = true;
+		}
 	}
 	
 	public float GetDistanceMoved () {

@@ -127,7 +127,7 @@ public class Drone : MonoBehaviour {
 			bool isFlying = transform.position.y > minHeight+0.1f;
 			
 			float drag = isFlying ? 0.0f : dragMultiplier;
-			if (isFlying || Mathf.Abs(tempSteer) > 0.5f) {
+			if ((isFlying || Mathf.Abs(tempSteer) > 0.5f) && GetComponent<Rigidbody>() == null) {
 				foreach (GameObject g in propellers) g.SendMessage("OnLinkedTouch", true, SendMessageOptions.DontRequireReceiver);
 			}
 			else {

@@ -197,7 +197,7 @@ public class FighterJet : MonoBehaviour {
 			}
 			foreach(GameObject go in leftPedals) {
 				if(go) {
-					go.SendMessage("OnLinkedRotation", 0, SendMessageOptions.DontRequireReceiver);
+					go.SendMessage("OnLinkedRotation", 0f, SendMessageOptions.DontRequireReceiver);
 				}
 			}
 			foreach(GameObject go in rightPedals) {
@@ -230,7 +230,7 @@ public class FighterJet : MonoBehaviour {
 			if(directRoll == 0) {
 				foreach(GameObject go in joystickRolls) {
 					if(go) {
-						go.SendMessage("OnLinkedRotation", 0, SendMessageOptions.DontRequireReceiver);
+						go.SendMessage("OnLinkedRotation", 0f, SendMessageOptions.DontRequireReceiver);
 					}
 				}
 			}
@@ -270,7 +270,7 @@ public class FighterJet : MonoBehaviour {
 			}
 			foreach(GameObject go in rightPedals) {
 				if(go) {
-					go.SendMessage("OnLinkedRotation", 0, SendMessageOptions.DontRequireReceiver);
+					go.SendMessage("OnLinkedRotation", 0f, SendMessageOptions.DontRequireReceiver);
 				}
 			}
 			foreach(GameObject go in joystickRolls) {
@@ -298,7 +298,7 @@ public class FighterJet : MonoBehaviour {
 			if(directRoll == 0) {
 				foreach(GameObject go in joystickRolls) {
 					if(go) {
-						go.SendMessage("OnLinkedRotation", 0, SendMessageOptions.DontRequireReceiver);
+						go.SendMessage("OnLinkedRotation", 0f, SendMessageOptions.DontRequireReceiver);
 					}
 				}
 			}
@@ -345,12 +345,12 @@ public class FighterJet : MonoBehaviour {
 			}
 			foreach(GameObject go in leftSlats) {
 				if(go) {
-					go.SendMessage("OnLinkedRotation", 0, SendMessageOptions.DontRequireReceiver);
+					go.SendMessage("OnLinkedRotation", 0f, SendMessageOptions.DontRequireReceiver);
 				}
 			}
 			foreach(GameObject go in rightSlats) {
 				if(go) {
-					go.SendMessage("OnLinkedRotation", 0, SendMessageOptions.DontRequireReceiver);
+					go.SendMessage("OnLinkedRotation", 0f, SendMessageOptions.DontRequireReceiver);
 				}
 			}
 		} else if(backTime == 0) {
@@ -359,7 +359,7 @@ public class FighterJet : MonoBehaviour {
 			if(directPitch == 0) {
 				foreach(GameObject go in joystickPitchs) {
 					if(go) {
-						go.SendMessage("OnLinkedRotation", 0, SendMessageOptions.DontRequireReceiver);
+						go.SendMessage("OnLinkedRotation", 0f, SendMessageOptions.DontRequireReceiver);
 					}
 				}
 			}
@@ -415,7 +415,7 @@ public class FighterJet : MonoBehaviour {
 			if(directPitch == 0) {
 				foreach(GameObject go in joystickPitchs) {
 					if(go) {
-						go.SendMessage("OnLinkedRotation", 0, SendMessageOptions.DontRequireReceiver);
+						go.SendMessage("OnLinkedRotation", 0f, SendMessageOptions.DontRequireReceiver);
 					}
 				}
 			}
@@ -452,7 +452,7 @@ public class FighterJet : MonoBehaviour {
 			}
 			foreach(GameObject go in leftPedals) {
 				if(go) {
-					go.SendMessage("OnLinkedRotation", 0, SendMessageOptions.DontRequireReceiver);
+					go.SendMessage("OnLinkedRotation", 0f, SendMessageOptions.DontRequireReceiver);
 				}
 			}
 			foreach(GameObject go in rightPedals) {
@@ -502,7 +502,7 @@ public class FighterJet : MonoBehaviour {
 			}
 			foreach(GameObject go in rightPedals) {
 				if(go) {
-					go.SendMessage("OnLinkedRotation", 0, SendMessageOptions.DontRequireReceiver);
+					go.SendMessage("OnLinkedRotation", 0f, SendMessageOptions.DontRequireReceiver);
 				}
 			}
 		} else if(rightPedalTime == 0 && leftTime == 0 && rightTime == 0 && directRoll == 0) {
@@ -569,7 +569,7 @@ public class FighterJet : MonoBehaviour {
 				gearRetractSound.Play();
 			}
 			if(gearLever) {
-				gearLever.SendMessage("OnLinkedRotation", 90, SendMessageOptions.DontRequireReceiver);
+				gearLever.SendMessage("OnLinkedRotation", 90f, SendMessageOptions.DontRequireReceiver);
 			}
 		} else {
 			landingGearAnimator.SetTrigger("ExtendGear");
@@ -579,7 +579,7 @@ public class FighterJet : MonoBehaviour {
 				gearExtendSound.Play();
 			}
 			if(gearLever) {
-				gearLever.SendMessage("OnLinkedRotation", 0, SendMessageOptions.DontRequireReceiver);
+				gearLever.SendMessage("OnLinkedRotation", 0f, SendMessageOptions.DontRequireReceiver);
 			}
 		}
 	}
@@ -639,7 +639,7 @@ public class FighterJet : MonoBehaviour {
 						// Moves the canopy one unit up in its own frame before the impulse, then
 						// launches it up and back with a slight random offset so it tumbles.
 						go.transform.Translate(Vector3.up, Space.Self);
-						rigid.AddForceAtPosition(12 * transform.up - 6 * transform.forward, rigid.centerOfMass + 0.1f * Random.insideUnitSphere, ForceMode.VelocityChange);
+						rigid.AddForceAtPosition(12 * transform.up - 6 * transform.forward, rigid.worldCenterOfMass + 0.1f * Random.insideUnitSphere, ForceMode.VelocityChange);
 						if(canopyJettisonSound) {
 							canopyJettisonSound.Play();
 						}
@@ -677,7 +677,7 @@ public class FighterJet : MonoBehaviour {
 				// Moves the seat half a unit back in its own frame, then applies a 25-unit upward
 				// velocity change along the jet's up direction.
 				go.transform.Translate(-0.5f * Vector3.forward, Space.Self);
-				rigid.AddForceAtPosition(25 * transform.up, rigid.centerOfMass, ForceMode.VelocityChange);
+				rigid.AddForceAtPosition(25 * transform.up, rigid.worldCenterOfMass, ForceMode.VelocityChange);
 				if(ejectionSound) {
 					ejectionSound.Play();
 				}

@@ -6,7 +6,7 @@ using UnityEngine.PostProcessing;
 
 /// <summary>
 /// Resolves quality level indices by name, applies the saved preset or the custom post-processing
-/// settings, sets the audio speaker mode and holds the saved fullscreen flag.
+/// settings, sets the audio speaker mode and applies the saved fullscreen flag.
 /// </summary>
 public class HardwareDetect : MonoBehaviour
 {
@@ -232,6 +232,7 @@ public class HardwareDetect : MonoBehaviour
 
     public void RefreshFullscreen()
     {
+        StartCoroutine(SetFullscreen());
     }
     /// <summary>
     /// Does nothing when the screen already matches the saved setting. Otherwise it sets the

@@ -393,7 +393,7 @@ public class Helicopter : MonoBehaviour {
 			flyTime = 0;
 			acceleration = 0;
 			tempSteer = 0;
-			originalRotation = (originalRotation * Quaternion.AngleAxis(transform.rotation.eulerAngles.y, Vector3.up));
+			originalRotation = Quaternion.AngleAxis(transform.rotation.eulerAngles.y, Vector3.up);
 		}
 
 
@@ -436,11 +436,11 @@ public class Helicopter : MonoBehaviour {
 				// in-air translation
 				if(Mathf.Abs(flyTime) > 5) {
 					Vector3 translate = transform.TransformDirection(0.2f * Mathf.Sin(flyTime * Mathf.Deg2Rad) * forwardDirection);
-					transform.Translate(Vector3.ProjectOnPlane(translate, Vector3.up), Space.Self);
+					transform.Translate(Vector3.ProjectOnPlane(translate, Vector3.up), Space.World);
 				}
 				if(Mathf.Abs(zAngle) > 0.01f) {
 					Vector3 translate = transform.TransformDirection(-0.1f * zAngle, 0, 0) * Time.deltaTime;
-					transform.Translate(Vector3.ProjectOnPlane(translate, Vector3.up), Space.Self);
+					transform.Translate(Vector3.ProjectOnPlane(translate, Vector3.up), Space.World);
 				}
 			}
 

@@ -60,7 +60,7 @@ public class LED : MonoBehaviour
 		{
 			light.enabled = false;
 			
-			if( adjustScale )
+			if( adjustScale && on )
 				light.range /= transform.lossyScale.x;
 		}
 			

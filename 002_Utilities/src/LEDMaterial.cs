@@ -92,8 +92,8 @@ public class LEDMaterial : MonoBehaviour
 	{		
 		// Renderer.materials returns a copy of the array, so it is changed and assigned back;
 		// editing the element alone would not show.
-		Material[] s_mats = GetComponent<Renderer>().materials;
+		Material[] s_mats = go.GetComponent<Renderer>().materials;
 		s_mats[ materialIndex ] = mat;
-		GetComponent<Renderer>().materials = s_mats;
+		go.GetComponent<Renderer>().materials = s_mats;
 	}
 }

@@ -219,6 +219,7 @@ public class LevelUI : BaseUI
             bonusText.text = actualBonus.ToString();
             bonus = actualBonus;
         }
+        HandleHints();
 
         // In extended play the level finishes when bonus parts run out, otherwise when the normal
         // parts run out.
@@ -383,6 +384,7 @@ public class LevelUI : BaseUI
                 OnExit();
             }
         }
+        HandleVRInput();
 
         int adMobHeight = 0;
         if (purchaseManager != null) {
@@ -514,6 +516,12 @@ public class LevelUI : BaseUI
         }
     }
 
+    // The buy button of the buy-bomb panel.
+    public void OnBuyBomb()
+    {
+        SwitchToPreview("Unlock Bomb", ProductId.UNLOCKBOMB, bombImages);
+    }
+
     public void OnBombBack()
     {
         StartCoroutine(SetInactiveNextFrame(new GameObject[] { buyBombPanel }));
@@ -568,6 +576,16 @@ public class LevelUI : BaseUI
 
     public void OnTimeSlider()
     {       
+        Time.timeScale = MapFromTimeSlider(timeSlider.value);
+        // A value the VR input wrote keeps the resting scale; the player's own move sets it.
+        if (vrIgnoreTimeslider)
+        {
+            vrIgnoreTimeslider = false;
+        }
+        else
+        {
+            vrTimescale = Time.timeScale;
+        }
     }
 
 	public IEnumerator Screenshot()

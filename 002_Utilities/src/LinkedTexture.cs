@@ -18,6 +18,7 @@ public class LinkedTexture : MonoBehaviour {
 	private float prevangle;
 	private float deltaangle;
 	private Disassemble dis;
+	private Material[] mats;
 
 	protected void Start ()
 	{
@@ -51,7 +52,6 @@ public class LinkedTexture : MonoBehaviour {
 			init = true;
 		}
 		else if (prevangle != angle) {
-			Material[] mats;
 			if (GetComponent<RopeRenderer>()) {
 				mats = new Material[] { GetComponent<RopeRenderer>().Material } ;
 			}
@@ -65,12 +65,12 @@ public class LinkedTexture : MonoBehaviour {
 			Vector2 deltaScale = deltaangle * linkedScaleDirection;
 			
 			if (linkedTranslationDirection != Vector2.zero) {
-				GetComponent<Renderer>().materials[materialIndex].mainTextureOffset += deltaTranslate;
+				mats[materialIndex].mainTextureOffset += deltaTranslate;
 				SetPropertyOffset("_BumpMap",deltaTranslate);
 				SetPropertyOffset("_DetailAlbedoMap",deltaTranslate);
 			}
 			if (linkedScaleDirection != Vector2.zero) {
-				GetComponent<Renderer>().materials[materialIndex].mainTextureScale += deltaScale;
+				mats[materialIndex].mainTextureScale += deltaScale;
 				SetPropertyScale("_BumpMap",deltaScale);
 				SetPropertyScale("_DetailAlbedoMap",deltaScale);
 			}
@@ -85,20 +85,20 @@ public class LinkedTexture : MonoBehaviour {
 	/// </summary>
 	private void SetPropertyOffset (string pname, Vector2 deltaTranslate)
 	{
-		if (GetComponent<Renderer>().materials[materialIndex].HasProperty(pname)) {
-			Vector2 texoff = GetComponent<Renderer>().materials[materialIndex].GetTextureOffset(pname);
+		if (mats[materialIndex].HasProperty(pname)) {
+			Vector2 texoff = mats[materialIndex].GetTextureOffset(pname);
 			texoff+=deltaTranslate;
-			GetComponent<Renderer>().materials[materialIndex].SetTextureOffset(pname, texoff);
+			mats[materialIndex].SetTextureOffset(pname, texoff);
 		}
 		
 	}
 	
 	private void SetPropertyScale (string pname, Vector2 deltaScale)
 	{
-		if (GetComponent<Renderer>().materials[materialIndex].HasProperty(pname)) {
-			Vector2 texscale = GetComponent<Renderer>().materials[materialIndex].GetTextureScale(pname);
+		if (mats[materialIndex].HasProperty(pname)) {
+			Vector2 texscale = mats[materialIndex].GetTextureScale(pname);
 			texscale += deltaScale;
-			GetComponent<Renderer>().materials[materialIndex].SetTextureScale(pname, texscale);
+			mats[materialIndex].SetTextureScale(pname, texscale);
 		}
 		
 	}

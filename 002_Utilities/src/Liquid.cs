@@ -118,7 +118,7 @@ public class Liquid : MonoBehaviour
 	{
 		// stop filling if liquid up to mark
 		if( volume > maxVolume ) return;
-		// wait to start filling
+		// below minVolume it fills unseen
 		if( volume < minVolume )
 		{
 			// flash no water object
@@ -126,15 +126,15 @@ public class Liquid : MonoBehaviour
 				tile.gameObject.GetComponent<Renderer>().enabled = false;
 			if( liquid.GetComponent<Renderer>().enabled )
 				liquid.GetComponent<Renderer>().enabled = false;
-			
-			return;
 		}
-		
-		// flash liquid content
-		foreach (UnityStandardAssets.Water.WaterTile tile in liquid.GetComponentsInChildren<UnityStandardAssets.Water.WaterTile>())
-			tile.gameObject.GetComponent<Renderer>().enabled = true;
-		if( !liquid.GetComponent<Renderer>().enabled )
-			liquid.GetComponent<Renderer>().enabled = true;
+		else
+		{
+			// flash liquid content
+			foreach (UnityStandardAssets.Water.WaterTile tile in liquid.GetComponentsInChildren<UnityStandardAssets.Water.WaterTile>())
+				tile.gameObject.GetComponent<Renderer>().enabled = true;
+			if( !liquid.GetComponent<Renderer>().enabled )
+				liquid.GetComponent<Renderer>().enabled = true;
+		}
 	
 		// fill the liquid...
 		liquid.transform.Translate(0, fillRate, 0);

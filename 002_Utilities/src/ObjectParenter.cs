@@ -1,4 +1,5 @@
 using UnityEngine;
+using System.Linq;
 
 /// <summary>
 /// Parents disassemblable parts that enter or rest in this trigger, unparents them on exit, and
@@ -77,7 +78,7 @@ public class ObjectParenter : MonoBehaviour
 		var dotUp = Vector3.Dot(transform.up, Vector3.up);
 		var keepChildren = dotUp > 0;
 		if (!keepChildren) {
-			foreach (Transform child in transform) {
+			foreach (Transform child in transform.Cast<Transform>().ToArray()) {
 				child.parent = null;
 			}
 		}

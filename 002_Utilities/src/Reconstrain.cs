@@ -37,7 +37,7 @@ public class Reconstrain : MonoBehaviour {
 					|| (dis.constrainDistance != 0f && tempDistanceMoved >= dis.constrainDistance))		
 				{
 					dis.ResetProgressTransform();									
-					StartCoroutine(OnConstraint(ConstraintCondition.Disassembled));					
+					StartCoroutine(OnConstraint(ConstraintCondition.Movement));					
 				}								
 			}
 	}
@@ -51,7 +51,7 @@ public class Reconstrain : MonoBehaviour {
 					|| (dis.rotationAngle != 0f && tempDistanceRotated >= dis.rotationAngle))		
 				{
 					dis.ResetProgressTransform();									
-					StartCoroutine(OnConstraint(ConstraintCondition.Disassembled));					
+					StartCoroutine(OnConstraint(ConstraintCondition.Movement));					
 				}								
 			}
 	}

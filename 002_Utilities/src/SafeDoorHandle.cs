@@ -12,6 +12,7 @@ public class SafeDoorHandle : MonoBehaviour {
 			if (dis) {
 				dis.canDisassemble = true;
 				dis.OnDisassemble();
+				dis.OnDisassemble();
 			}
 		}
 	}

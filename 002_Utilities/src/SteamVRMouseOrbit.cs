@@ -80,6 +80,15 @@ public class SteamVRMouseOrbit : MonoBehaviour {
         SendMessage("OnUnGrab", parentObj, SendMessageOptions.DontRequireReceiver);
     }
 
+    public void OnDestroyFixedJoint(GameObject tool)
+    {
+        // A released tool tells its hand to drop the joint that held it.
+        if (fixedJoint && fixedJoint.connectedBody && fixedJoint.connectedBody.gameObject == tool)
+        {
+            Destroy(fixedJoint);
+        }
+    }
+
     public enum SteamVRDeviceType
     {
         None,

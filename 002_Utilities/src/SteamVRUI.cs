@@ -29,7 +29,8 @@ public class SteamVRUI : MonoBehaviour
 
     void Start()
     {
-        
+        canvas = GetComponent<Canvas>();
+        canvasCollider = GetComponent<Collider>();
     }
 
     public void ShowHideUI()

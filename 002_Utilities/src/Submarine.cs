@@ -277,6 +277,7 @@ public class Submarine : MonoBehaviour {
 				if(!rigidbody.isKinematic) {
 					if(isGrounded) {
 						if(Mathf.Abs(leftThrottle) > 0) rigidbody.AddForceAtPosition(transform.TransformDirection(leftThrottle * forwardDirection) * Time.deltaTime, rigidbody.worldCenterOfMass);
+						if(Mathf.Abs(rightThrottle) > 0) rigidbody.AddForceAtPosition(transform.TransformDirection(rightThrottle * forwardDirection) * Time.deltaTime, rigidbody.worldCenterOfMass);
 						if(Mathf.Abs(leftThrottle) > 0 || Mathf.Abs(rightThrottle) > 0) {
 							// Rudder thrust scales with total throttle: throttles 120 and 120 give
 							// 240/8 = 30 times forwardDirection.

@@ -393,7 +393,7 @@ public class Tank : MonoBehaviour
 								forwardTime == 0 &&
 								backTime == 0)
 							{
-								rotationAngle = -0.1f;
+								rotationAngle = 0.1f;
 							}
 							if (tw.leftOrRight == Vector3.left)
 							{

@@ -42,7 +42,7 @@ public class Toaster : MonoBehaviour {
 			return;
 		}
 		if (isOn && Time.time>offTime) {
-			buttonLogic.SendMessage("OnLinkedMovement", 0, SendMessageOptions.DontRequireReceiver);
+			buttonLogic.SendMessage("OnLinkedMovement", 0f, SendMessageOptions.DontRequireReceiver);
 			popTime = Time.time;
 			isOn = false;
 		}

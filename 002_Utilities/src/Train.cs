@@ -52,8 +52,9 @@ public class Train : MonoBehaviour {
 		if (!canOn) {
 			return;
 		}
-		// Both throttles write frontThrottle, so the last one moved wins.
-		frontThrottle = angle;
+		// The rear control is mirrored (see HandleThrottle), so its angle is negated; the last one
+		// moved wins.
+		frontThrottle = -angle;
 	}
 
 	private void HandleThrottle(float deltathrottle) {

@@ -172,6 +172,7 @@ public class WeaponUI : BaseUI
         {
             OnRightArrow();
         }
+        HandleVRInput();
 
         for (int i = 0; i < weaponButtons.Length; i++)
         {
@@ -287,6 +288,7 @@ public class WeaponUI : BaseUI
     public void OnWeaponExpander()
     {
         weaponBarExpanded = !weaponBarExpanded;
+        ResetVRInput();
         UpdateWeaponExpander();
     }
 
@@ -370,13 +372,19 @@ public class WeaponUI : BaseUI
         Time.timeScale = MapFromTimeSlider(timeSlider.value);
         if(vrIgnoreTimeslider)
         {
-            vrIgnoreTimeslider = true;
+            vrIgnoreTimeslider = false;
         } else
         {
             vrTimescale = MapFromTimeSlider(timeSlider.value);
         }
     }
     
+    // The tool menu's buy button on a locked tool; its product tag (for example "UNLOCKBOMB") is set in the scene.
+    public void OnBuyTool(string productTag)
+    {
+        SwitchToPreview(GetWeapon(buttonIndex).uiName, productTag, new ItemPackImage[0]);
+    }
+
     SteamVRTool GetWeapon(int buttonIdx)
     {
         return weaponList[weaponButtons[buttonIdx].WeaponIndex];

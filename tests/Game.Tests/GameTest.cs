@@ -1,4 +1,5 @@
 using System;
+using System.IO;
 using System.Reflection;
 using UnityEngine;
 using Xunit;
@@ -33,5 +34,28 @@ public abstract class GameTest : IDisposable {
 		go.AddComponent<MeshFilter>().sharedMesh = new Mesh { vertices = new Vector3[vertices] };
 		go.AddComponent<BoxCollider>();
 		return go.AddComponent<Disassemble>();
+	}
+
+	/// <summary>A part taken off as the game does: loosened, then off.</summary>
+	protected static void TakeOff(Disassemble part) {
+		part.OnDisassemble();
+		part.OnDisassemble();
+	}
+
+	protected static AudioClip Clip(float seconds) {
+		return AudioClip.Create("clip", (int)(seconds * 1000), 1, 1000, false);
+	}
+
+	/// <summary>What the game printed while the action ran (AchievementManager prints each unlock).</summary>
+	protected static string Printed(Action action) {
+		TextWriter console = Console.Out;
+		StringWriter printed = new StringWriter();
+		Console.SetOut(printed);
+		try {
+			action();
+		} finally {
+			Console.SetOut(console);
+		}
+		return printed.ToString();
 	}
 }

@@ -2,11 +2,6 @@ using UnityEngine;
 using Xunit;
 
 public class RecordsTests : GameTest {
-	static void TakeOff(Disassemble part) {
-		part.OnDisassemble();
-		part.OnDisassemble();
-	}
-
 	[Fact]
 	public void CompletedLevelKeepsScoreTimeAndCompletion() {
 		Disassemble lid = Part("Lid", 8), screw = Part("Screw", 4), sticker = Part("Sticker", 2);

@@ -227,8 +227,10 @@ namespace UnityEngine {
 			return false;
 		}
 
+		/// <summary>Walks the children by index as the engine does, so a child moved out during the walk lets the next one slip past.</summary>
 		public IEnumerator GetEnumerator() {
-			return children.ToArray().GetEnumerator();
+			for (int i = 0; i < children.Count; i++)
+				yield return children[i];
 		}
 	}
 }

@@ -1,9 +1,12 @@
 // Stand-in for the engine's RectTransform, RectTransformUtility and RectOffset: a UI transform with a size
-// around a centered pivot; its anchored position is its local x and y (anchors at the parent's center).
-// No layout is computed.
+// around a centered pivot; its anchored position is its local x and y. Its anchors are at the parent's center
+// unless the host spreads them, and then its size is sizeDelta plus the spread part of the parent's size
+// (the screen's for a root). No layout is computed.
 namespace UnityEngine {
 	public class RectTransform : Transform {
 		Vector2 sizeDeltaValue = new Vector2(100f, 100f);
+		internal Vector2 anchorMinValue = new Vector2(0.5f, 0.5f);
+		internal Vector2 anchorMaxValue = new Vector2(0.5f, 0.5f);
 
 		public Vector2 anchoredPosition {
 			get {
@@ -18,9 +21,17 @@ namespace UnityEngine {
 			set { sizeDeltaValue = value; }
 		}
 
-		/// <summary>The local rectangle: sizeDelta around the pivot at its center.</summary>
+		/// <summary>The local rectangle around the pivot at its center: sizeDelta plus the anchors' spread of the parent's size.</summary>
 		public Rect rect {
-			get { return new Rect(-0.5f * sizeDeltaValue.x, -0.5f * sizeDeltaValue.y, sizeDeltaValue.x, sizeDeltaValue.y); }
+			get {
+				Vector2 size = sizeDeltaValue;
+				if (anchorMinValue != anchorMaxValue) {
+					RectTransform p = parent as RectTransform;
+					Vector2 parentSize = p != null ? new Vector2(p.rect.width, p.rect.height) : new Vector2(Screen.width, Screen.height);
+					size += Vector2.Scale(anchorMaxValue - anchorMinValue, parentSize);
+				}
+				return new Rect(-0.5f * size.x, -0.5f * size.y, size.x, size.y);
+			}
 		}
 
 		/// <summary>The rect's corners in world space: bottom-left, top-left, top-right, bottom-right.</summary>
@@ -40,6 +51,14 @@ namespace UnityEngine {
 				return new Vector2(worldPoint.x, worldPoint.y);
 			Vector3 p = cam.WorldToScreenPoint(worldPoint);
 			return new Vector2(p.x, p.y);
+		}
+	}
+
+	public static partial class Host {
+		/// <summary>Sets the anchors as a scene would (0..1 of the parent's size); spread apart, they stretch the rect with its parent.</summary>
+		public static void SetAnchors(RectTransform rectTransform, Vector2 anchorMin, Vector2 anchorMax) {
+			rectTransform.anchorMinValue = anchorMin;
+			rectTransform.anchorMaxValue = anchorMax;
 		}
 	}
 
