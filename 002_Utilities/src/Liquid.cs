@@ -118,7 +118,7 @@ public class Liquid : MonoBehaviour
 	{
 		// stop filling if liquid up to mark
 		if( volume > maxVolume ) return;
-		// below minVolume it fills unseen
+		// below minVolume a filling cup fills unseen and an emptying one stops
 		if( volume < minVolume )
 		{
 			// flash no water object
@@ -126,6 +126,7 @@ public class Liquid : MonoBehaviour
 				tile.gameObject.GetComponent<Renderer>().enabled = false;
 			if( liquid.GetComponent<Renderer>().enabled )
 				liquid.GetComponent<Renderer>().enabled = false;
+			if( fillRate < 0f ) return;
 		}
 		else
 		{
@@ -148,7 +149,8 @@ public class Liquid : MonoBehaviour
 			volume += scaleRate;
 		}
 		
-		if( volume < minVolume )
+		// listeners are told once, as an emptying container's level crosses minVolume
+		if( volume < minVolume && fillRate < 0f )
 		{
 			foreach( GameObject go in liquidListeners )
 			{

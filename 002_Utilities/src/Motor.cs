@@ -2,7 +2,7 @@ using UnityEngine;
 using System.Collections;
 
 /// <summary>
-/// Spins this transform about linkedRotationDirection with speed ramping up when on and damping
+/// Spins this transform about linkedRotationDirection with velocity ramping to speed when on and damping
 /// down when off, and broadcasts its angle to listeners.
 /// </summary>
 [AddComponentMenu("Objects/Motor")]
@@ -81,6 +81,13 @@ public class Motor : MonoBehaviour
                 // Reaches full speed in 1/ramping seconds, e.g. ramping 10 gives 0.1 s.
                 velocity += ramping * speed * Time.deltaTime;
                 if (velocity > speed)
+                    velocity = speed;
+            }
+            else if (velocity > speed)
+            {
+                // A lowered speed is reached at the same rate, e.g. 800 to 400 in 0.1 s.
+                velocity -= ramping * speed * Time.deltaTime;
+                if (velocity < speed)
                     velocity = speed;
             }
         }

@@ -91,9 +91,9 @@ public class Titanic : MonoBehaviour {
 	}
 
 	public void OnLinkedDisassemble(DisassembleState distate) {
-		// Sinking starts 15 seconds after the first full disassembly; sinkingStage stays 0 until
-		// TitanicStop runs, so a repeat within that window schedules another call.
-		if (sinkingStage==0&&distate==DisassembleState.Disassembled) {
+		// Sinking starts 15 seconds after the first full disassembly; a repeat within that window
+		// finds the call already pending and schedules no other.
+		if (sinkingStage==0&&distate==DisassembleState.Disassembled&&!IsInvoking("TitanicStop")) {
 			Invoke("TitanicStop", 15);
 			if (waterFog) {
 				waterFog.ClearSubColliders();

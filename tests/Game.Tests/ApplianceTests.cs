@@ -567,7 +567,7 @@ public class ApplianceTests : GameTest {
 		Host.RunSeconds(0.1f);
 		Assert.InRange(cup.volume, 0.03f, 0.07f);
 		Assert.False(coffee.enabled);
-		Assert.False(drip.canOn);
+		Assert.True(drip.canOn);
 		Host.RunSeconds(0.2f);
 		Assert.True(coffee.enabled);
 		Host.RunSeconds(1f);
@@ -583,6 +583,32 @@ public class ApplianceTests : GameTest {
 		Assert.True(Sounding("Splash sound"));
 		Host.RunSeconds(1f);
 		Assert.Equal(0f, cup.volume);
+	}
+
+	[Fact]
+	public void EmptyingContainerStopsJustBelowItsMinimumAndTellsItsListenersOnce() {
+		Liquid glass; Renderer water; int told = 0;
+		using (Host.Suspend()) {
+			glass = Make<Liquid>("Glass");
+			glass.volume = 0.2f;
+			glass.minVolume = 0.05f;
+			glass.maxVolume = 0.5f;
+			glass.fillRate = -0.01f;
+			water = Child<MeshRenderer>(glass, "Water");
+			glass.liquid = water.gameObject;
+			MessageUnityEventDisassembleFilter states = Make<MessageUnityEventDisassembleFilter>("Gauge");
+			states.allowMessages = new[] { "OnLinkedDisassemble" };
+			states.disassembledConditionAction = new[] { new UnityEngine.Events.UnityEvent() };
+			states.disassembledConditionAction[0].AddListener(() => told++);
+			glass.liquidListeners = new GameObject[] { states.gameObject };
+		}
+		Host.RunFrames(1);
+		glass.SendMessage("OnLinkedTouch", true);
+		Host.RunSeconds(1f);
+		Assert.InRange(glass.volume, 0.035f, 0.05f);
+		Assert.Equal(glass.volume - 0.2f, water.transform.localPosition.y, 4);
+		Assert.False(water.enabled);
+		Assert.Equal(1, told);
 	}
 
 	[Fact]
@@ -665,6 +691,8 @@ public class ApplianceTests : GameTest {
 		Assert.True(fan.on);
 		Assert.Equal(400f, fan.speed);
 		Assert.Same(dryer.speed1Clip, hum.clip);
+		Host.RunSeconds(0.5f);
+		Assert.Equal(400f, fan.GetVelocity());
 		dryer.SendMessage("OnSpeed1", false);
 		Assert.False(fan.on);
 	}

@@ -336,9 +336,9 @@ public class VehicleTests : GameTest {
 	// Sinking liner (job 9)
 
 	[Fact]
-	public void LinerStopsTiltsBreaksAndSinksInStages() {
+	public void LinerStopsTiltsBreaksAndSinksInStagesOnce() {
 		Titanic liner;
-		Disassemble hull, funnel;
+		Disassemble hull, keel, funnel;
 		ParticleSystem steam;
 		using (Host.Suspend()) {
 			GameObject go = new GameObject("Titanic");
@@ -349,6 +349,8 @@ public class VehicleTests : GameTest {
 			boat.prerequisites = new Disassemble[0];
 			hull = Part("Hull", 4);
 			hull.listeners = new GameObject[] { go };
+			keel = Part("Keel", 4);
+			keel.listeners = new GameObject[] { go };
 			funnel = Part("Funnel", 4);
 			steam = new GameObject("Steam").AddComponent<ParticleSystem>();
 			steam.gameObject.SetActive(false);
@@ -369,7 +371,10 @@ public class VehicleTests : GameTest {
 		Host.RunFrames(1);
 		hull.OnDisassemble();
 		hull.OnDisassemble();
-		Host.RunSeconds(14.5f, 0.1f);
+		Host.RunSeconds(10f, 0.1f);
+		keel.OnDisassemble();
+		keel.OnDisassemble();
+		Host.RunSeconds(4.5f, 0.1f);
 		Assert.Equal(0, liner.sinkingStage);
 		Assert.NotNull(liner.GetComponent<Rigidbody>());
 
@@ -388,6 +393,8 @@ public class VehicleTests : GameTest {
 		Assert.Equal(3, liner.sinkingStage);
 		Assert.True(liner.transform.position.y < -3f);
 		Assert.False(liner.GetComponent<AudioSource>().isPlaying);
+		Host.RunSeconds(3f, 0.1f);
+		Assert.Null(GameObject.Find("Break sound"));
 	}
 
 	// Hoverboard and train (job 10)
