@@ -55,11 +55,12 @@ public class AchievementManager : MonoBehaviour  {
     }
 	public void RequestStats(){
 		m_bRequestedStats = false;
+		m_bStatsValid = true;
 	}
 	public void ResetAllStats(){
 	}
 	public void IncrementStat(string statName, int incValue){
-		// Increments are ignored until the stats are marked valid; OnEnable clears that flag.
+		// Increments are ignored until RequestStats (run at Start) marks the stats valid; OnEnable clears that flag.
 		if(!m_bStatsValid){
 			return;
 		}
@@ -85,7 +86,7 @@ public class AchievementManager : MonoBehaviour  {
 
 	#region monobehaviour
 	void Start() {
-
+		RequestStats();
 	}
 
 	void Update() {

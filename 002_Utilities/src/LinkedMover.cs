@@ -56,16 +56,6 @@ public class LinkedMover : MonoBehaviour
     time = duration - (Time.time-startTime);
    }
 
-   foreach (GameObject go in listeners)
-   {
-    if (go)
-    {
-     go.SendMessage("OnLinkedMovement", time, SendMessageOptions.DontRequireReceiver);
-     go.SendMessage("OnLinkedRotation", time, SendMessageOptions.DontRequireReceiver);
-    }
-   }
-
-   // Listeners already received the overshooting value this frame before the clamp.
    if (time > duration)
    {
     time = duration;
@@ -75,6 +65,15 @@ public class LinkedMover : MonoBehaviour
    {
     time = 0;
     isMoving = false;
+   }
+
+   foreach (GameObject go in listeners)
+   {
+    if (go)
+    {
+     go.SendMessage("OnLinkedMovement", time, SendMessageOptions.DontRequireReceiver);
+     go.SendMessage("OnLinkedRotation", time, SendMessageOptions.DontRequireReceiver);
+    }
    }
   }
  }

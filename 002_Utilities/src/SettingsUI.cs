@@ -401,8 +401,8 @@ public class SettingsUI : BaseUI {
 	}
 	
 	/// <summary>
-	/// The stored quality is kept for ConvertGraphicsQualityToInt, which only acts when the
-	/// selection differs from it; 99 is the custom level.
+	/// The stored quality is kept for ConvertGraphicsQualityToInt, which shows the restart notice only
+	/// when the selection differs from it; 99 is the custom level.
 	/// </summary>
 	private void ConvertGraphicsQualityToBool() {
 		currentIndex = GameManager.GetInstance().GetGraphicsQuality();
@@ -425,29 +425,35 @@ public class SettingsUI : BaseUI {
 	/// when it really changes.
 	/// </summary>
 	private void ConvertGraphicsQualityToInt() {
-		if(graphicsLowToggle.isOn && currentIndex != HardwareDetect.SimpleIndex) {
+		if(graphicsLowToggle.isOn) {
 			GameManager.GetInstance().SetGraphicsQuality(0);
-			graphicsRestartText.gameObject.SetActive(true);
+			if(currentIndex != HardwareDetect.SimpleIndex)
+				graphicsRestartText.gameObject.SetActive(true);
 		}
-		if(graphicsMediumToggle.isOn && currentIndex != HardwareDetect.GoodIndex) {
+		if(graphicsMediumToggle.isOn) {
 			GameManager.GetInstance().SetGraphicsQuality(1);
-			graphicsRestartText.gameObject.SetActive(true);
+			if(currentIndex != HardwareDetect.GoodIndex)
+				graphicsRestartText.gameObject.SetActive(true);
 		}
-		if(graphicsHighToggle.isOn && currentIndex != HardwareDetect.BeautifulIndex) {
+		if(graphicsHighToggle.isOn) {
 			GameManager.GetInstance().SetGraphicsQuality(2);
-			graphicsRestartText.gameObject.SetActive(true);
+			if(currentIndex != HardwareDetect.BeautifulIndex)
+				graphicsRestartText.gameObject.SetActive(true);
 		}
-		if(graphicsUltraToggle.isOn && currentIndex != HardwareDetect.FantasticIndex) {
+		if(graphicsUltraToggle.isOn) {
 			GameManager.GetInstance().SetGraphicsQuality(3);
-			graphicsRestartText.gameObject.SetActive(true);
+			if(currentIndex != HardwareDetect.FantasticIndex)
+				graphicsRestartText.gameObject.SetActive(true);
 		}
-		if(graphicsUltimateToggle.isOn && currentIndex != HardwareDetect.UltimateIndex) {
+		if(graphicsUltimateToggle.isOn) {
 			GameManager.GetInstance().SetGraphicsQuality(4);
-			graphicsRestartText.gameObject.SetActive(true);
+			if(currentIndex != HardwareDetect.UltimateIndex)
+				graphicsRestartText.gameObject.SetActive(true);
 		}
-		if(graphicsCustomToggle.isOn && currentIndex != HardwareDetect.CustomIndex) {
+		if(graphicsCustomToggle.isOn) {
 			GameManager.GetInstance().SetGraphicsQuality(99);
-			graphicsRestartText.gameObject.SetActive(true);
+			if(currentIndex != HardwareDetect.CustomIndex)
+				graphicsRestartText.gameObject.SetActive(true);
 		}
 	}
 	

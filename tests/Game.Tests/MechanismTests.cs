@@ -299,6 +299,24 @@ public class MechanismTests : GameTest {
 		Assert.Equal(3f, bellows.transform.localScale.z, 4);
 	}
 
+	[Fact]
+	public void MoverLeavesAnAbsoluteDialAtItsEnds() {
+		LinkedMovement dial = Make<LinkedMovement>();
+		dial.linkedMovementMode = LinkedMovementMode.AbsoluteRotation;
+		dial.linkedRotationDirection = 60f * Vector3.up;
+		LinkedMover mover = Make<LinkedMover>();
+		mover.duration = 1.5f;
+		mover.listeners = Objects(dial);
+		Host.RunFrames(1);
+
+		mover.SendMessage("OnLinkedTouch", true);
+		Host.RunSeconds(2f);
+		Assert.Equal(90f, dial.transform.localEulerAngles.y, 2);
+		mover.SendMessage("OnLinkedTouch", false);
+		Host.RunSeconds(2f);
+		Assert.Equal(0f, dial.transform.localEulerAngles.y, 2);
+	}
+
 	// Job 5: rules driven by linked events.
 	[Fact]
 	public void RemovedCoverReleasesAndLoosensWhatItHeld() {

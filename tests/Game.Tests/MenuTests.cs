@@ -460,6 +460,26 @@ public class MenuTests : GameTest {
 	}
 
 	[Fact]
+	public void GraphicsPresetPickedBackIsSavedAndOnlyAChangeAsksForARestart() {
+		GameManager.GetInstance().SetGraphicsQuality(0);
+		MainCamera().AddComponent<PostProcessingBehaviour>().profile = new PostProcessingProfile();
+		new GameObject("HardwareDetect").AddComponent<HardwareDetect>();
+		SettingsUI s = Wire(Settings());
+		Host.RunFrames(1);
+		Pick(s.graphicsLowToggle, s.graphicsLowToggle);
+		Assert.False(s.graphicsRestartText.gameObject.activeSelf);
+
+		Pick(s.graphicsLowToggle, s.graphicsUltimateToggle);
+		Assert.True(s.graphicsRestartText.gameObject.activeSelf);
+		Pick(s.graphicsUltimateToggle, s.graphicsLowToggle);
+		Assert.Equal(0, PlayerPrefs.GetInt("GraphicsQuality"));
+		FreshGameManager();
+		new GameObject("HardwareDetect").AddComponent<HardwareDetect>();
+		Host.RunFrames(1);
+		Assert.Equal(HardwareDetect.SimpleIndex, QualitySettings.GetQualityLevel());
+	}
+
+	[Fact]
 	public void DynamicQualityAppliesItsItemsWhenTheQualityLevelChanges() {
 		QualitySettings.SetQualityLevel(1, true);
 		GameObject shadows = new GameObject("Shadows");
@@ -531,8 +551,6 @@ public class MenuTests : GameTest {
 		Disassemble part = Part("Part", 8);
 		part.listeners = new[] { lid.gameObject };
 		AchievementManager stats = AchievementManager.Instance;
-		// The stats service has answered, so increments count.
-		typeof(AchievementManager).GetField("m_bStatsValid", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(stats, true);
 		GameManager.GetInstance().OnLoadLevel(7);
 
 		TextWriter console = System.Console.Out;
