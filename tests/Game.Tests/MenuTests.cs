@@ -65,6 +65,7 @@ public class MenuTests : GameTest {
 				"completePanel", "bombUnlockPanel", "buyBombPanel", "bombLockButton", "bombUnlockButton",
 				"bombExplodeButton", "hintButton", "hintPanel", "timeSlider", "bombPrefab", "loadingScreen");
 			ui.timeSlider.gameObject.SetActive(false);
+			ui.timeSlider.onValueChanged.AddListener(value => ui.OnTimeSlider());
 			ui.cameraLook = Child(ui.transform, "CameraLook");
 			ui.bottomBar = Child(ui.transform, "BottomBar");
 			ui.bottomBar.AddComponent<HorizontalLayoutGroup>();
@@ -381,7 +382,6 @@ public class MenuTests : GameTest {
 		Assert.Equal(Mathf.Sqrt(0.05f), ui.timeSlider.value, 4);
 
 		ui.timeSlider.value = 0.5f;
-		ui.OnTimeSlider();
 		Host.RunFrames(30);
 		Assert.Equal(0.25f, Time.timeScale, 4);
 		Host.RunSeconds(5.1f);

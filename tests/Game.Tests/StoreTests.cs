@@ -127,6 +127,7 @@ public class StoreTests : GameTest {
 			grid.cellSize = new Vector2(80f, 80f);
 			grid.spacing = new Vector2(10f, 10f);
 			w.adPanel.AddComponent<LayoutElement>();
+			w.timeSlider.onValueChanged.AddListener(value => w.OnTimeSlider());
 			w.fireButton.SetActive(false);
 			ControlUI fire = w.fireButton.AddComponent<ControlUI>();
 			fire.buttonName = "Fire";
@@ -394,7 +395,6 @@ public class StoreTests : GameTest {
 		Assert.Null(Held());
 
 		w.timeSlider.value = 0.5f;
-		w.OnTimeSlider();
 		Assert.Equal(0.25f, Time.timeScale);
 	}
 
@@ -416,9 +416,9 @@ public class StoreTests : GameTest {
 		Assert.Equal(0, w.weaponButtons[0].WeaponIndex);
 	}
 
-	// After the VR controls write the time slider (its value-changed call ignored once), the player's own slider sets the resting time scale again.
+	// With the VR tool bar expanded and no button pressed, time stays at the resting scale its slider's value-changed call keeps.
 	[Fact]
-	public void TimeSliderFollowsThePlayerAfterVRControls() {
+	public void TimeStaysAtTheRestingScaleOnTheExpandedVRBar() {
 		new GameObject("PurchaseManager").AddComponent<PurchaseManager>();
 		WeaponUI w = Tools("Laser", "Cursor", "Saw");
 		Host.RunFrames(6);
@@ -426,13 +426,7 @@ public class StoreTests : GameTest {
 		try {
 			w.OnWeaponExpander();
 			Host.RunFrames(60);
-			Assert.Equal(0f, Time.timeScale);
-			// The slider's value-changed call for the value the VR controls wrote.
-			w.OnTimeSlider();
-			w.timeSlider.value = 0.5f;
-			w.OnTimeSlider();
-			Host.RunFrames(30);
-			Assert.Equal(0.25f, Time.timeScale);
+			Assert.Equal(1f, Time.timeScale);
 		} finally {
 			VRControllerTracker.UnInit();
 		}

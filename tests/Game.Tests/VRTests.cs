@@ -504,10 +504,12 @@ public class VRTests : GameTest {
 		GameObject go = new GameObject(name);
 		go.SetActive(false);
 		go.AddComponent<SteamVRMouseOrbit>().listeners = new GameObject[] { listener };
-		return go.AddComponent<SteamVRTool>();
+		SteamVRTool tool = go.AddComponent<SteamVRTool>();
+		tool.showFireButton = true;
+		return tool;
 	}
 
-	/// <summary>The tool bar: three slots on a bar stretched across the screen, three tools.</summary>
+	/// <summary>The tool bar: three slots on a bar stretched across the screen, three tools, and the fire button.</summary>
 	static WeaponUI VRToolBar(GameObject listener) {
 		using (Host.Suspend()) {
 			GameObject go = new GameObject("WeaponUI");
@@ -533,7 +535,10 @@ public class VRTests : GameTest {
 				bar.weaponButtons[i] = b;
 			}
 			bar.weaponList = new SteamVRTool[] { ToolPrefab("Laser", listener), ToolPrefab("Cursor", listener), ToolPrefab("Hammer", listener) };
-			bar.fireButton = Widget<Image>("FireButton", go.transform).gameObject;
+			ControlUI fire = Widget<ControlUI>("FireButton", go.transform);
+			fire.buttonName = "Fire";
+			fire.listeners = new GameObject[] { go };
+			bar.fireButton = fire.gameObject;
 			bar.crossHair = Widget<Image>("CrossHair", go.transform).gameObject;
 			bar.timeSlider = Widget<Scrollbar>("TimeSlider", go.transform);
 			bar.adPanel = Widget<LayoutElement>("AdPanel", go.transform).gameObject;
@@ -583,5 +588,29 @@ public class VRTests : GameTest {
 		bar.OnWeaponExpander();
 		Host.RunFrames(10);
 		Assert.Equal(0.75f, Time.timeScale, 3);
+	}
+
+	// Job 8, the fire button: in the VR view, with the gaze on the tool bar's fire button, the main trigger
+	// presses it through the VR input module, so the held tool fires while it is held, and neither selects
+	// nor walks.
+	[Fact]
+	public void VRMainTriggerPressesTheFireButtonUnderTheGaze() {
+		MouseOrbit orbit;
+		using (Host.Suspend())
+			orbit = VRCamera();
+		TriggerListener listener = new GameObject("Listener").AddComponent<TriggerListener>();
+		WeaponUI bar = VRToolBar(listener.gameObject);
+		Host.RunFrames(5);
+		orbit.TurnOn3D(true);
+		Vector3 start = orbit.transform.position;
+
+		Host.pointerOverUI = bar.fireButton;
+		Host.SetKey(KeyCode.Return, true);
+		Host.RunFrames(10);
+		Assert.Equal(1f, listener.pinches[listener.pinches.Count - 1]);
+		Host.SetKey(KeyCode.Return, false);
+		Host.RunFrames(1);
+		Assert.Equal(0f, listener.pinches[listener.pinches.Count - 1]);
+		Assert.Equal(start, orbit.transform.position);
 	}
 }

@@ -127,6 +127,7 @@ namespace UnityEngine {
 			Input.pendingAxes.Clear();
 			Input.pendingMousePosition = Vector3.zero;
 			Input.pendingTouches = new Touch[0];
+			pointerOverUI = null;
 			quitCalled = false;
 			openedURLs.Clear();
 			suspended = 0;

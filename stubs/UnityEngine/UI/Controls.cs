@@ -1,6 +1,6 @@
-// Stand-in for the engine's UI controls: Toggle and Slider (changing the value calls onValueChanged with it),
-// Scrollbar (value within 0..1 and a direction) and ScrollRect (its scrollbars). No input reaches them but
-// the host's and the game's own calls.
+// Stand-in for the engine's UI controls: Toggle, Slider and Scrollbar (changing the value calls onValueChanged
+// with it; a Scrollbar's value is within 0..1 and it has a direction) and ScrollRect (its scrollbars). No input
+// reaches them but the host's and the game's own calls.
 using System;
 using UnityEngine.Events;
 using UnityEngine.EventSystems;
@@ -75,14 +75,26 @@ namespace UnityEngine.UI {
 			TopToBottom = 3
 		}
 
+		[Serializable]
+		public class ScrollEvent : UnityEvent<float> {
+		}
+
 		float valueField;
 
 		public Direction direction { get; set; } = Direction.LeftToRight;
 
-		/// <summary>The scroll position, kept within 0..1.</summary>
+		public ScrollEvent onValueChanged = new ScrollEvent();
+
+		/// <summary>The scroll position, kept within 0..1; a change, the game's own writes too, calls onValueChanged with it.</summary>
 		public float value {
 			get { return valueField; }
-			set { valueField = Mathf.Clamp(value, 0f, 1f); }
+			set {
+				float v = Mathf.Clamp(value, 0f, 1f);
+				if (v == valueField)
+					return;
+				valueField = v;
+				onValueChanged.Invoke(v);
+			}
 		}
 	}
 

@@ -1,6 +1,6 @@
-// Stand-in for the engine's event system: EventSystem (the current one is the last enabled), input modules,
-// pointer event data, raycast results and the pointer handler interfaces. There is no UI to hit: the host
-// says whether the pointer is over UI (Host.pointerOverUI).
+// Stand-in for the engine's event system: EventSystem (the current one is the last enabled; every frame its
+// enabled input module processes), input modules, pointer event data, raycast results and the pointer handler
+// interfaces. There is no UI to hit: the host says which UI object the pointer is over (Host.pointerOverUI).
 using System.Collections.Generic;
 
 namespace UnityEngine.EventSystems {
@@ -70,16 +70,32 @@ namespace UnityEngine.EventSystems {
 			enabledSystems.Remove(this);
 		}
 
-		/// <summary>Whether the pointer is over UI, as the host says.</summary>
-		public bool IsPointerOverGameObject() {
-			return Host.pointerOverUI;
+		/// <summary>The first enabled input module on the event system's object, or null.</summary>
+		BaseInputModule Module() {
+			foreach (BaseInputModule module in GetComponents<BaseInputModule>()) {
+				if (module.IsActive())
+					return module;
+			}
+			return null;
 		}
 
-		/// <summary>Clears the results, then gives one result when the host says the pointer is over UI.</summary>
+		void Update() {
+			BaseInputModule module = Module();
+			if (module)
+				module.Process();
+		}
+
+		/// <summary>Asks the enabled input module; false when there is none.</summary>
+		public bool IsPointerOverGameObject() {
+			BaseInputModule module = Module();
+			return module && module.IsPointerOverGameObject(-1);
+		}
+
+		/// <summary>Clears the results, then gives one result, the UI object the host says the pointer is over, if any.</summary>
 		public void RaycastAll(PointerEventData eventDataCurrentPosition, List<RaycastResult> raycastResults) {
 			raycastResults.Clear();
 			if (Host.pointerOverUI)
-				raycastResults.Add(new RaycastResult());
+				raycastResults.Add(new RaycastResult { gameObject = Host.pointerOverUI });
 		}
 	}
 }
