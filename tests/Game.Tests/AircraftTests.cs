@@ -446,7 +446,7 @@ public class AircraftTests : GameTest {
 		Assert.Equal(DisassembleState.Disassembled, head.GetDisassembleState());
 		Assert.Equal(DisassembleState.Assembled, seat.GetDisassembleState());
 
-		// The wreck lands: a hard hit breaks the skid, which can break; the cabin cannot.
+		// The wreck lands: the helicopter's body hears the hits and passes the skid's on; it can break, the cabin cannot.
 		Collider ground = new GameObject("Ground").AddComponent<BoxCollider>();
 		Host.Collide(skid.GetComponent<Collider>(), ground, new Vector3(0, -10, 0), skid.transform.position);
 		Host.Collide(cabin.GetComponent<Collider>(), ground, new Vector3(0, -10, 0), cabin.transform.position);

@@ -508,6 +508,8 @@ public class MechanismTests : GameTest {
 		ParticleLinked blast = Make<ParticleLinked>(demo);
 		ParticleSystem blastSystem = Make<ParticleSystem>(blast);
 		blast.emitterOnDelay = 2.5f;
+		AudioSource bang = Make<AudioSource>(blast);
+		bang.clip = Clip(1f);
 		Disassemble shard = Part("Shard", 4);
 		shard.gameObject.AddComponent<SelfDestruct>().selfDestructTime = 1.5f;
 		ParticleSystem puff = Make<ParticleSystem>();
@@ -515,6 +517,7 @@ public class MechanismTests : GameTest {
 		puff.startLifetime = 1f;
 		ParticleSystem.MainModule main = puff.main;
 		main.duration = 1f;
+		main.loop = false;
 		Host.RunFrames(1, 0.1f);
 		Part("Case", 8);
 		GameManager.GetInstance().OnLoadLevel(1);
@@ -525,7 +528,7 @@ public class MechanismTests : GameTest {
 		Host.RunSeconds(1.3f, 0.1f);
 		Assert.Equal(1, ticks);
 		Assert.True(shard);
-		puff.Stop();
+		Assert.False(bang.isPlaying);
 		Host.RunSeconds(0.5f, 0.1f);
 		Assert.Equal(2, ticks);
 		Assert.False(shard);
@@ -535,6 +538,7 @@ public class MechanismTests : GameTest {
 		Assert.Equal(2, ticks);
 		Assert.True(blast.on);
 		Assert.False(blastSystem.isPlaying || puff);
+		Assert.True(bang.isPlaying);
 	}
 
 	// Job 8: followers and movers.

@@ -1,6 +1,6 @@
 // Stand-in for the engine's AudioSource and AudioRolloffMode: a source holds its settings and plays its clip
-// in game time: from Play until the clip's length has passed (a loop until Stop). One-shots are recorded.
-// No sound is made.
+// in game time: from Play until the clip's length has passed (a loop until Stop). A playOnAwake source plays
+// each time it is enabled; disabling a source stops it. One-shots are recorded. No sound is made.
 using System;
 using System.Collections.Generic;
 
@@ -87,9 +87,9 @@ namespace UnityEngine {
 				oneShots.Add(clip);
 		}
 
-		/// <summary>Called by the lifecycle when the source wakes: plays the clip if playOnAwake.</summary>
-		internal void AwakePlay() {
-			if (playOnAwake && clip != null && enabled)
+		/// <summary>Called by the lifecycle each time the source is enabled: plays the clip if playOnAwake.</summary>
+		internal void EnablePlay() {
+			if (playOnAwake && clip != null)
 				Play();
 		}
 	}

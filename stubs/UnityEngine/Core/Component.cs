@@ -148,12 +148,12 @@ namespace UnityEngine {
 				return;
 			if (!awoken) {
 				awoken = true;
-				if (this is AudioSource source)
-					source.AwakePlay();
 				Messages.CallHook(this, "Awake");
 			}
 			if (enabledValue && !enabledActive && !destroyed && gameObject.activeInHierarchy) {
 				enabledActive = true;
+				if (this is AudioSource source)
+					source.EnablePlay();
 				Messages.CallHook(this, "OnEnable");
 			}
 		}
@@ -161,6 +161,8 @@ namespace UnityEngine {
 		internal void Deactivate() {
 			if (enabledActive) {
 				enabledActive = false;
+				if (this is AudioSource source)
+					source.Stop();
 				Messages.CallHook(this, "OnDisable");
 			}
 			if (this is MonoBehaviour mb)

@@ -72,8 +72,8 @@ namespace UnityEngine {
 	public static partial class Host {
 		/// <summary>
 		/// Delivers a collision between a and b touching at point: each side gets "OnCollisionEnter"
-		/// with a Collision naming the other side, on its collider's object and on its rigidbody's
-		/// object when that is another one. relativeVelocity is as a sees it (b gets it negated);
+		/// with a Collision naming the other side, on its rigidbody's object (the collider's own
+		/// object when it has no rigidbody). relativeVelocity is as a sees it (b gets it negated);
 		/// the contact normal points from the other side's bounds center toward this side's
 		/// (up when the centers coincide).
 		/// </summary>
@@ -82,8 +82,13 @@ namespace UnityEngine {
 			normal = normal.sqrMagnitude > 0f ? normal.normalized : Vector3.up;
 			Collision toA = new Collision(b, relativeVelocity, new ContactPoint[] { new ContactPoint(point, normal, a, b) });
 			Collision toB = new Collision(a, -relativeVelocity, new ContactPoint[] { new ContactPoint(point, -normal, b, a) });
-			Deliver(a, "OnCollisionEnter", toA);
-			Deliver(b, "OnCollisionEnter", toB);
+			Holder(a).SendMessage("OnCollisionEnter", toA, SendMessageOptions.DontRequireReceiver);
+			Holder(b).SendMessage("OnCollisionEnter", toB, SendMessageOptions.DontRequireReceiver);
+		}
+
+		static GameObject Holder(Collider side) {
+			Rigidbody body = side.attachedRigidbody;
+			return body != null ? body.gameObject : side.gameObject;
 		}
 
 		/// <summary>

@@ -1,10 +1,12 @@
 // Stand-in for the engine's ParticleSystem (with its main and collision modules) and the legacy
-// ParticleEmitter: they hold their settings and play state in game time; no particles are made.
+// ParticleEmitter: they hold their settings and play state in game time; no particles are made. A system that
+// does not loop stops by itself once its duration and its particles' lifetime have passed.
 using System;
 
 namespace UnityEngine {
 	public class ParticleSystem : Component {
 		float durationValue = 5f;
+		bool loopValue = true;
 		bool collisionEnabled;
 		[NonSerialized] bool playing;
 		[NonSerialized] bool paused;
@@ -23,6 +25,11 @@ namespace UnityEngine {
 			public float duration {
 				get { return system.durationValue; }
 				set { system.durationValue = value; }
+			}
+
+			public bool loop {
+				get { return system.loopValue; }
+				set { system.loopValue = value; }
 			}
 		}
 
@@ -51,16 +58,23 @@ namespace UnityEngine {
 		public float startLifetime { get; set; } = 5f;
 
 		public bool isPlaying {
-			get { return playing; }
+			get {
+				End();
+				return playing;
+			}
 		}
 
 		/// <summary>Seconds of playback: the game time since Play while playing, else where it stopped.</summary>
 		public float time {
-			get { return playing ? Time.time - startTime : heldTime; }
+			get {
+				End();
+				return playing ? Time.time - startTime : heldTime;
+			}
 		}
 
 		/// <summary>Starts playing from the beginning, or from where Simulate left it; nothing while already playing.</summary>
 		public void Play() {
+			End();
 			if (playing)
 				return;
 			startTime = Time.time - (paused ? heldTime : 0f);
@@ -70,10 +84,19 @@ namespace UnityEngine {
 		}
 
 		public void Stop() {
+			End();
 			if (playing)
 				heldTime = Time.time - startTime;
 			playing = false;
 			paused = false;
+		}
+
+		/// <summary>Stops a system that does not loop once duration + startLifetime have passed since Play.</summary>
+		void End() {
+			if (playing && !loopValue && Time.time - startTime >= durationValue + startLifetime) {
+				heldTime = durationValue + startLifetime;
+				playing = false;
+			}
 		}
 
 		/// <summary>Fast-forwards a restarted system by t seconds and leaves it paused there.</summary>
