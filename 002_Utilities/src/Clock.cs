@@ -50,7 +50,7 @@ public class Clock : MonoBehaviour {
                 // shows 01:15.46.
                 int min = (int)(countdownTime / 60 % 60);
                 int sec = (int)(countdownTime % 60);
-                int ms = System.Math.Min(99, Mathf.RoundToInt(100 * (countdownTime - (int)(countdownTime))));
+                int ms = Mathf.Min(99, Mathf.RoundToInt(100 * (countdownTime - (int)(countdownTime))));
 
                 textMesh.text = string.Format("{0:D2}:{1:D2}.{2:D2}", min, sec, ms);
             }

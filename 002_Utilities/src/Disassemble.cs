@@ -96,7 +96,7 @@ public class Disassemble : MonoBehaviour {
 			if (CanDisassemble (DisassembleTool.None)) {
 				print ("auto disassemble " + this);
 				autoDisassemble = false;
-				// Two calls are needed: the first moves InitialState to InProgress, the second
+				// Two calls are needed: the first moves Assembled to InProgress, the second
 				// moves InProgress to Disassembled.
 				OnDisassemble ();
 				OnDisassemble ();
@@ -427,7 +427,7 @@ public class Disassemble : MonoBehaviour {
 	}
 
 	/// <summary>
-	/// This is a two-step state machine. InitialState moves to InProgress, which loosens the part
+	/// This is a two-step state machine. Assembled moves to InProgress, which loosens the part
 	/// but may keep it constrained. InProgress moves to Disassembled, which frees the part fully
 	/// and counts it.
 	/// </summary>

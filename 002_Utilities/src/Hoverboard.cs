@@ -290,7 +290,7 @@ public class Hoverboard : MonoBehaviour
 	
 	public void OnLinkedDisassemble(DisassembleState distate)
 	{
-		// Any state other than Whole shuts the board down, the same as a crash.
+		// Any state other than Assembled shuts the board down, the same as a crash.
 		if(distate != DisassembleState.Assembled)
 		{
 			isOn = false;

@@ -30,7 +30,7 @@ public class LinkedScale : MonoBehaviour
 
  public void OnLinkedDisassemble(DisassembleState distate)
  {
-  // Any state other than Reassembled freezes the scale permanently.
+  // Any state other than Assembled freezes the scale permanently.
   if (distate != DisassembleState.Assembled)
   {
    canOn = false;

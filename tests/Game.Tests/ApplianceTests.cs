@@ -79,8 +79,9 @@ public class ApplianceTests : GameTest {
 		using (Host.Suspend()) {
 			microwave = BuildMicrowave(out turntable, out lamp);
 		}
-		Host.RunSeconds(2.1f);
-		Assert.Matches(@"^\d\d.\d\d$", microwave.lcdDisplay.text);
+		// The clock's colon blinks off for half of each second; the timer never shows a space.
+		Host.RunSeconds(2.7f);
+		Assert.Matches(@"^\d\d \d\d$", microwave.lcdDisplay.text);
 		microwave.SendMessage("On1MinButton");
 		microwave.SendMessage("On10SecButton");
 		Assert.Equal("01:10", microwave.lcdDisplay.text);
@@ -108,7 +109,7 @@ public class ApplianceTests : GameTest {
 		Assert.Equal("00:00", microwave.lcdDisplay.text);
 		microwave.SendMessage("OnClockButton");
 		Host.RunFrames(1);
-		Assert.Matches(@"^\d\d.\d\d$", microwave.lcdDisplay.text);
+		Assert.Matches(@"^\d\d \d\d$", microwave.lcdDisplay.text);
 	}
 
 	[Fact]

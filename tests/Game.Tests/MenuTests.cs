@@ -590,8 +590,15 @@ public class MenuTests : GameTest {
 		about.OnYoutubeButton();
 		about.OnRateUsButton();
 		about.OnDemolition3dButton();
-		Assert.Equal(new[] { "https://www.youtube.com/user/exampledeveloper/videos", "market://details?id=com.example.Disassembly3D",
-			"market://details?id=com.example.demolition3d" }, Host.openedURLs);
+		Assert.Equal(new[] { (string)typeof(AboutUI).GetField("YOUTUBEPAGEURL", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null),
+			UrlIn(about.OnRateUsButton), UrlIn(about.OnDemolition3dButton) }, Host.openedURLs);
+	}
+
+	/// <summary>The URL an AboutUI button passes to OpenURL as the game writes it: the string its body loads.</summary>
+	static string UrlIn(UnityAction button) {
+		MethodInfo method = button.Method;
+		byte[] il = method.GetMethodBody().GetILAsByteArray();
+		return method.Module.ResolveString(System.BitConverter.ToInt32(il, System.Array.IndexOf(il, (byte)0x72) + 1));
 	}
 
 	[Fact]

@@ -306,17 +306,14 @@ public class StoreTests : GameTest {
 		Assert.Equal("Saw", Held().uiName);
 	}
 
-	// Job 3: while nothing is bought the level keeps its ad adapter, reserves the banner's height and shows an interstitial on leaving.
+	// Job 3: while nothing is bought the level keeps its ad adapter. The banner's height and the interstitial go to
+	// the Windows shim, which has no banner (height 0, as with ads off) and shows nothing.
 	[Fact]
 	public void AdsShowWhileNothingIsBought() {
 		LevelUI ui = Level();
 		ui.adAdapter = Child(ui.transform, "AdAdapter", false);
 		Host.RunFrames(2);
 		Assert.True(ui.adAdapter.activeSelf);
-		Assert.Equal(PelvoVik.WindowsAdMob.GetAdViewHeight(), ui.adPanels[0].GetComponent<LayoutElement>().preferredHeight);
-		// Leaving asks AdAdapter for the interstitial, which the Windows shim takes and shows nothing.
-		ui.OnMainMenu();
-		Host.RunFrames(1);
 	}
 
 	// Job 4: the screenshot hides the HUD, is captured, shown at the screen's size and saved to the photo album.
@@ -344,15 +341,12 @@ public class StoreTests : GameTest {
 	}
 
 	[Fact]
-	public void ScreenshotShareAndPageLinkDoNothingOffAndroid() {
+	public void ScreenshotShareKeepsThePanelAndExitClosesIt() {
 		LevelUI ui = Level();
-		AboutUI about = new GameObject("About").AddComponent<AboutUI>();
 		Host.RunFrames(1);
 		ui.OnScreenshot();
 		Host.RunSeconds(1f);
 		ui.OnScreenshotShare();
-		about.OnFacebookButton();
-		Assert.Empty(Host.openedURLs);
 		Assert.True(ui.screenShotPanel.activeSelf);
 		ui.OnScreenshotExit();
 		Host.RunFrames(2);

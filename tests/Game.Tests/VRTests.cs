@@ -368,7 +368,7 @@ public class VRTests : GameTest {
 		Assert.Equal(0.8f, tip.transform.forward.z, 4);
 	}
 
-	// Job 7: a grip answers from its part's drag: dragging while the part is still on, at the spring's point.
+	// Job 7: a grip answers from its part's drag: dragging while the part is still on, at the hand's point, its offset from the grab.
 	[Fact]
 	public void GripAnswersFromItsPartsDrag() {
 		Disassemble handle = Part("Handle", 8);
@@ -382,9 +382,11 @@ public class VRTests : GameTest {
 		handle.SendMessage("OnSelected");
 		Vector3 grab = new Vector3(0.2f, 0.5f, 0f);
 		Assert.True(handle.StartDrag(grab));
+		handle.DoDrag(grab);
+		handle.DoDrag(grab + new Vector3(0f, 0.3f, 0f));
 		Assert.True(grip.IsDragging());
-		Assert.Equal(grab, grip.GetSupportGripPosition());
-		Assert.Equal(0f, grip.GetSupportGripOffset().magnitude, 4);
+		Assert.Equal(grab + new Vector3(0f, 0.3f, 0f), grip.GetSupportGripPosition());
+		Assert.Equal(0f, (grip.GetSupportGripOffset() - new Vector3(0f, 0.3f, 0f)).magnitude, 4);
 		Assert.Equal(0f, (grip.GetProgressTouchPosition() - grab).magnitude, 4);
 
 		handle.OnDisassemble();

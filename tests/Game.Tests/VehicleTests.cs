@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Reflection;
 using UnityEngine;
 using Xunit;
 
@@ -144,12 +145,18 @@ public class VehicleTests : GameTest {
 	[Fact]
 	public void FlippedTankUnlocksTurtleOnceAndItsBodyClangs() {
 		Tank tank = BuildTank();
+		AudioSource clang = tank.tankBody.AddComponent<AudioSource>();
+		clang.clip = Clip("Clang");
+		Collider body = tank.tankBody.GetComponent<Collider>(), ground = new GameObject("Ground").AddComponent<BoxCollider>();
+		List<AudioClip> played = (List<AudioClip>)typeof(AudioSource).GetField("oneShots", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(clang);
 		Host.RunFrames(2);
-		Assert.False(tank.tankBody.GetComponent<CollisionSound>().enabled);
+		Host.Collide(body, ground, new Vector3(0f, -5f, 0f), Vector3.zero);
+		Assert.Empty(played);
 		tank.tankBody.transform.rotation = Quaternion.Euler(new Vector3(0f, 0f, 180f));
 		string printed = Printed(() => Host.RunFrames(5));
 		Assert.Equal(1, Count(printed, "TURTLETANK"));
-		Assert.True(tank.tankBody.GetComponent<CollisionSound>().enabled);
+		Host.Collide(body, ground, new Vector3(0f, -5f, 0f), Vector3.zero);
+		Assert.Equal(new[] { clang.clip }, played);
 
 		tank.gunPrerequisites[0].OnDisassemble();
 		tank.gunPrerequisites[0].OnDisassemble();
