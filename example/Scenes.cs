@@ -95,6 +95,7 @@ public static class Scenes {
 		level.cameraLook = cameraLook.gameObject;
 		level.timeSlider = NewUI<Scrollbar>("TimeSlider", ui.transform);
 		level.timeSlider.gameObject.SetActive(false);
+		level.timeSlider.onValueChanged.AddListener(value => level.OnTimeSlider());
 		level.bombLockButton = NewUI<Image>("BombLock", ui.transform).gameObject;
 		level.bombUnlockButton = NewUI<Image>("BombUnlock", ui.transform).gameObject;
 		level.bombExplodeButton = NewUI<Image>("BombExplode", ui.transform).gameObject;

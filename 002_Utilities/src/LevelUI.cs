@@ -576,14 +576,14 @@ public class LevelUI : BaseUI
 
     public void OnTimeSlider()
     {       
-        Time.timeScale = MapFromTimeSlider(timeSlider.value);
-        // A value the VR input wrote keeps the resting scale; the player's own move sets it.
+        // A value the VR input wrote keeps the scale it set and the resting scale; the player's own move sets both.
         if (vrIgnoreTimeslider)
         {
             vrIgnoreTimeslider = false;
         }
         else
         {
+            Time.timeScale = MapFromTimeSlider(timeSlider.value);
             vrTimescale = Time.timeScale;
         }
     }
@@ -874,6 +874,7 @@ public class LevelUI : BaseUI
             if (vrTimeRightDown)
             {
                 Time.timeScale = Mathf.Clamp(Time.timeScale + (0.75f * Time.unscaledDeltaTime), 0.0f, 1.0f);
+                vrIgnoreTimeslider = true;
                 timeSlider.value = MapToTimeSlider(Time.timeScale);
                 vrTimescale = Time.timeScale;
             }
@@ -881,6 +882,7 @@ public class LevelUI : BaseUI
             if (vrTimeLeftDown)
             {
                 Time.timeScale = Mathf.Clamp(Time.timeScale - (0.75f * Time.unscaledDeltaTime), 0.0f, 1.0f);
+                vrIgnoreTimeslider = true;
                 timeSlider.value = MapToTimeSlider(Time.timeScale);
                 vrTimescale = Time.timeScale;
             }

@@ -369,12 +369,13 @@ public class WeaponUI : BaseUI
     // Called every time the time slider is changed
     public void OnTimeSlider()
     {
-        Time.timeScale = MapFromTimeSlider(timeSlider.value);
+        // A value the VR input wrote keeps the scale it set; the player's own move sets it and the resting scale.
         if(vrIgnoreTimeslider)
         {
             vrIgnoreTimeslider = false;
         } else
         {
+            Time.timeScale = MapFromTimeSlider(timeSlider.value);
             vrTimescale = MapFromTimeSlider(timeSlider.value);
         }
     }
@@ -538,12 +539,14 @@ public class WeaponUI : BaseUI
                 // The arrows ramp the scale at 0.75 per real second, so a full 0 to 1 sweep takes
                 // about 1.33 s. The result becomes the new resting scale.
                 Time.timeScale = Mathf.Clamp(Time.timeScale + 0.75f * Time.unscaledDeltaTime, 0.0f, 1.0f);
+                vrIgnoreTimeslider = true;
                 timeSlider.value = MapToTimeSlider(Time.timeScale);
                 vrTimescale = Time.timeScale;
             }
             if (vrTimeLeftDown)
             {
                 Time.timeScale = Mathf.Clamp(Time.timeScale - 0.75f * Time.unscaledDeltaTime, 0.0f, 1.0f);
+                vrIgnoreTimeslider = true;
                 timeSlider.value = MapToTimeSlider(Time.timeScale);
                 vrTimescale = Time.timeScale;
             }

@@ -608,15 +608,12 @@ public class MenuTests : GameTest {
 		about.OnYoutubeButton();
 		about.OnRateUsButton();
 		about.OnDemolition3dButton();
-		Assert.Equal(new[] { (string)typeof(AboutUI).GetField("YOUTUBEPAGEURL", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null),
-			UrlIn(about.OnRateUsButton), UrlIn(about.OnDemolition3dButton) }, Host.openedURLs);
-	}
-
-	/// <summary>The URL an AboutUI button passes to OpenURL as the game writes it: the string its body loads.</summary>
-	static string UrlIn(UnityAction button) {
-		MethodInfo method = button.Method;
-		byte[] il = method.GetMethodBody().GetILAsByteArray();
-		return method.Module.ResolveString(System.BitConverter.ToInt32(il, System.Array.IndexOf(il, (byte)0x72) + 1));
+		// The video page is the game's own field; the two store buttons open two different store listings.
+		Assert.Equal(3, Host.openedURLs.Count);
+		Assert.Equal(typeof(AboutUI).GetField("YOUTUBEPAGEURL", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null), Host.openedURLs[0]);
+		Assert.StartsWith("market://details?id=", Host.openedURLs[1]);
+		Assert.StartsWith("market://details?id=", Host.openedURLs[2]);
+		Assert.NotEqual(Host.openedURLs[1], Host.openedURLs[2]);
 	}
 
 	[Fact]

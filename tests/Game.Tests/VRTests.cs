@@ -455,6 +455,7 @@ public class VRTests : GameTest {
 			level.cameraLook = Widget<Image>("CameraLook", ui).gameObject;
 			level.bottomBar = Widget<HorizontalLayoutGroup>("BottomBar", ui).gameObject;
 			level.timeSlider = Widget<Scrollbar>("TimeSlider", ui, false);
+			level.timeSlider.onValueChanged.AddListener(value => level.OnTimeSlider());
 			level.bombLockButton = Widget<Image>("BombLock", ui).gameObject;
 			level.bombUnlockButton = Widget<Image>("BombUnlock", ui).gameObject;
 			level.bombExplodeButton = Widget<Image>("BombExplode", ui).gameObject;
@@ -500,6 +501,13 @@ public class VRTests : GameTest {
 		Host.RunFrames(5);
 		Assert.Equal(0.3f, Time.timeScale, 3);
 		Assert.Equal(Mathf.Sqrt(0.3f), level.timeSlider.value, 3);
+		// Near full speed, where the player's slider snaps to 1, the left arrow and the trigger's release still ease time down.
+		Press(KeyCode.RightArrow, 60);
+		Press(KeyCode.LeftArrow, 20);
+		Assert.Equal(0.75f, Time.timeScale, 3);
+		Press(KeyCode.Space, 20);
+		Host.RunFrames(20);
+		Assert.Equal(0.75f, Time.timeScale, 3);
 	}
 
 	static SteamVRTool ToolPrefab(string name, GameObject listener) {
@@ -543,6 +551,7 @@ public class VRTests : GameTest {
 			bar.fireButton = fire.gameObject;
 			bar.crossHair = Widget<Image>("CrossHair", go.transform).gameObject;
 			bar.timeSlider = Widget<Scrollbar>("TimeSlider", go.transform);
+			bar.timeSlider.onValueChanged.AddListener(value => bar.OnTimeSlider());
 			bar.adPanel = Widget<LayoutElement>("AdPanel", go.transform).gameObject;
 			return bar;
 		}
