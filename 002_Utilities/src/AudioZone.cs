@@ -13,7 +13,8 @@ public class AudioZone : MonoBehaviour {
 	}
 
 	void OnDestroy(){
-		RemoveFilters ();
+		if (containsCamera)
+			RemoveFilters ();
 	}
 
 	void RemoveFilters(){
@@ -35,6 +36,7 @@ public class AudioZone : MonoBehaviour {
 
 		// While the camera is inside, this zone's cutoff is copied to a filter on the camera.
 		// Leaving the zone removes that filter.
+		bool hadCamera = containsCamera;
 		containsCamera = !isDisassembled && GetComponent<Collider> ().bounds.Contains (cameraObj.transform.position);
 		if (containsCamera) {
 			if (GetComponent<AudioLowPassFilter> ()) {
@@ -44,7 +46,7 @@ public class AudioZone : MonoBehaviour {
 				}
 				lpf.cutoffFrequency = GetComponent<AudioLowPassFilter> ().cutoffFrequency;
 			}
-		} else {
+		} else if (hadCamera) {
 			RemoveFilters ();
 		}
 	}

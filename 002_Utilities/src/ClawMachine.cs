@@ -232,12 +232,12 @@ public class ClawMachine : MonoBehaviour {
     }
 
     /// <summary>
-    /// Touch toggles the claw: retract while it's open, grab while it's closed. The isOn argument
+    /// Touch toggles the claw: retract while it's lowered, grab while it's raised. The isOn argument
     /// is ignored.
     /// </summary>
     public void OnLinkedTouch(bool isOn)
     {
-        if (clawOpening > 0)
+        if (springLimit.limit > 0)
         {
             OnRetract();
         }
@@ -336,6 +336,7 @@ public class ClawMachine : MonoBehaviour {
                 GetComponent<AudioSource>().Stop();
         }
 
+        if (stringRope)
         foreach (ConfigurableJoint joint in stringRope.GetComponentsInChildren<ConfigurableJoint>())
         {
             if (joint)

@@ -814,10 +814,11 @@ public class Disassemble : MonoBehaviour {
 	public void StopDrag () {
 		// Vector3.one marks the next drag as resumed, not fresh; see DoDrag.
 		originalProjected = Vector3.one;
-		// The deltas of this drag are banked into the totals before the reference count is
-		// checked, so every drag adds its progress.
+		// The deltas of this drag are banked into the totals and cleared before the reference
+		// count is checked, so every drag adds its progress once.
 		distanceRotated += contAngle;
 		distanceMoved += contDistance;
+		contAngle = contDistance = 0;
 		dragReferenceCount --;
 		if (dragReferenceCount != 0) {
 			return;

@@ -40,6 +40,7 @@ public class ProjectileLauncher : MonoBehaviour {
 		} else {
 			// cease fire
 			CancelInvoke();
+			repeat = 0;
 		}
 	}
 
@@ -63,6 +64,7 @@ public class ProjectileLauncher : MonoBehaviour {
 			// Stops any pending burst shot and sets repeatCount to zero, so later triggers fire
 			// single shots only.
 			CancelInvoke ();
+			repeat = 0;
 			// no more automatic load
 			repeatCount = 0;
 			magazineRemoved = true;

@@ -540,6 +540,31 @@ public class ApplianceTests : GameTest {
 		Assert.Same(prize, claw.clawBody.GetComponent<FixedJoint>().connectedBody);
 		Host.RunSeconds(1.1f);
 		Assert.Equal(0f, rope.linearLimit.limit);
+		claw.SendMessage("OnLinkedTouch", true);
+		Host.RunFrames(1);
+		Assert.Null(claw.clawBody.GetComponent<FixedJoint>());
+	}
+
+	[Fact]
+	public void ClawMachineWithoutARopeRunsItsTrolleyWithoutErrors() {
+		ClawMachine claw; LinkedMovement bracket;
+		using (Host.Suspend()) {
+			claw = Make<ClawMachine>("Claw machine");
+			claw.gameObject.AddComponent<AudioSource>();
+			claw.rightLimit = 0.5f;
+			bracket = Make<LinkedMovement>("Trolley bracket");
+			bracket.linkedMovementMode = LinkedMovementMode.AbsoluteTranslation;
+			bracket.linkedTranslationDirection = Vector3.right;
+			claw.trolleyBracket = bracket.gameObject;
+			claw.clawBody = new GameObject("Claw body");
+			claw.clawTriangle = Make<Disassemble>("Claw triangle").gameObject;
+		}
+		Host.RunFrames(1);
+		claw.SendMessage("OnRightArrow", 1f);
+		claw.SendMessage("OnLinkedTouch", true);
+		Host.RunSeconds(2f);
+		Assert.Equal(0.5f, bracket.transform.localPosition.x, 4);
+		Assert.Equal(0, Host.errors);
 	}
 
 	[Fact]

@@ -646,6 +646,24 @@ public class MechanismTests : GameTest {
 	}
 
 	[Fact]
+	public void ZoneWithoutTheCameraLeavesTheFilterOfTheZoneWithIt() {
+		AudioZone inside = Make<AudioZone>(), outside = Make<AudioZone>();
+		Transform eye = Node();
+		foreach (AudioZone zone in new[] { inside, outside }) {
+			zone.gameObject.AddComponent<BoxCollider>();
+			zone.gameObject.AddComponent<AudioLowPassFilter>().cutoffFrequency = 800f;
+			zone.cameraObj = eye.gameObject;
+		}
+		outside.transform.position = V(10, 0, 0);
+		Host.RunFrames(3);
+		AudioLowPassFilter lpf = eye.GetComponent<AudioLowPassFilter>();
+		Assert.Equal(800f, lpf.cutoffFrequency);
+		Object.Destroy(outside.gameObject);
+		Host.RunFrames(2);
+		Assert.Same(lpf, eye.GetComponent<AudioLowPassFilter>());
+	}
+
+	[Fact]
 	public void ZoneMufflesCausticsPulseBubblesLiveWhileRising() {
 		Disassemble hull = Part("Hull", 8);
 		AudioZone cabin = Make<AudioZone>(hull);

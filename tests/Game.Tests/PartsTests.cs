@@ -153,6 +153,25 @@ public class PartsTests : GameTest {
 	}
 
 	[Fact]
+	public void RegrabbingWithoutMovingAddsNoTravel() {
+		Disassemble lid = Piece("Lid", V(0, 2, 0));
+		lid.constrainDirection = V(1, 0, 0);
+		lid.constrainDistance = 1f;
+		lid.constrainMandatory = true;
+		Load();
+		lid.SendMessage("OnSelected");
+		Vector3 grab = lid.transform.position + V(0, 0, -0.5f);
+
+		lid.StartDrag(grab);
+		lid.DoDrag(grab);
+		lid.DoDrag(grab + V(0.6f, 0, 0));
+		lid.StopDrag();
+		lid.StartDrag(grab + V(0.6f, 0, 0));
+		lid.StopDrag();
+		Assert.Equal(DisassembleState.InProgress, lid.GetDisassembleState());
+	}
+
+	[Fact]
 	public void DragTurnsThePartAboutItsAxisUpToTheAngle() {
 		Disassemble cap = Piece("Cap", Vector3.zero);
 		cap.rotationDirection = Vector3.up;

@@ -597,6 +597,29 @@ public class VehicleTests : GameTest {
 	}
 
 	[Fact]
+	public void CeasingFireMidBurstLeavesTheNextBurstWhole() {
+		ProjectileLauncher launcher;
+		Listener listener;
+		using (Host.Suspend()) {
+			listener = Linked("Listener");
+			launcher = new GameObject("Rifle").AddComponent<ProjectileLauncher>();
+			launcher.projectilePrefab = Shell("Bullet", Vector3.zero);
+			launcher.launchListeners = new GameObject[] { listener.gameObject };
+			launcher.launchBlast = new ParticleSystem[0];
+			launcher.repeatCount = 2;
+			launcher.repeatDelay = 0.1f;
+		}
+		Host.RunFrames(1);
+		launcher.SendMessage("OnLinkedTouch", (object)true);
+		Host.RunSeconds(0.15f);
+		launcher.SendMessage("OnLinkedTouch", (object)false);
+		launcher.SendMessage("OnLinkedTouch", (object)true);
+		Host.RunSeconds(0.5f);
+		Assert.Equal(5, Flying().Length);
+		Assert.Equal(2, listener.heard.FindAll(h => h == "Begin").Count);
+	}
+
+	[Fact]
 	public void WithTheMagazineOutOnlyTheChamberedRoundFiresUntilReloaded() {
 		ProjectileLauncher launcher;
 		Listener listener;
@@ -645,6 +668,7 @@ public class VehicleTests : GameTest {
 		bomb.bombDelay = 1f;
 		bomb.bombSoundClip = Clip("Boom", 3f);
 		bomb.bombAchievementStat = true;
+		bomb.emitterDestroyDelay = 1f;
 		Disassemble near = Part("Near", 4), far = Part("Far", 4);
 		near.gameObject.AddComponent<PrepRigidbody>();
 		near.transform.position = new Vector3(2f, 0f, 0f);
@@ -662,6 +686,8 @@ public class VehicleTests : GameTest {
 		Assert.True(GameObject.Find("BombBlast(Clone)").activeSelf);
 		Assert.True(GameObject.Find("Bomb sound").GetComponent<AudioSource>().isPlaying);
 		Assert.False(bomb);
+		Host.RunSeconds(2f);
+		Assert.Null(GameObject.Find("BombBlast(Clone)"));
 	}
 
 	[Fact]
@@ -678,6 +704,8 @@ public class VehicleTests : GameTest {
 
 		Bomb manual = BuildBomb("Manual", Vector3.zero);
 		manual.bombTrigger = true;
+		manual.gameObject.AddComponent<LinkedExplode>();
+		BuildBomb("Third", new Vector3(3f, 0f, 0f)).SendMessage("OnBomb");
 		Host.RunFrames(3);
 		Assert.True(manual);
 		Host.SetMouseButton(2, true);
