@@ -65,6 +65,11 @@ public class ButtonSwitch : MonoBehaviour
     private void OffTimer()
     {
         // Must run before canOn is cleared, or OnTouch would return without resetting the button.
+        // A single-shot touch cleared canOn already; the reset touch clears it again.
+        if (singleShot)
+        {
+            canOn = true;
+        }
         OnTouch();
         if (canOnPending)
         {
@@ -134,8 +139,13 @@ public class ButtonSwitch : MonoBehaviour
             if (offTimer > 0)
             {
                 // A manual off cancels the pending timer, so the button is not toggled a second
-                // time.
+                // time, and applies a disable request that waited for it.
                 CancelInvoke("OffTimer");
+                if (canOnPending)
+                {
+                    canOn = false;
+                    canOnPending = false;
+                }
             }
         }
         

@@ -25,11 +25,15 @@ public class LinkedMover : MonoBehaviour
   {
    isOn = onState;
    // A new run only starts from a finished end; toggling mid-run flips isOn, so the current run
-   // reverses from a jumped time value.
+   // reverses from its present time value.
    if (time == 0)
    {
     isMoving = true;
     startTime = Time.time;
+   }
+   else
+   {
+    startTime = Time.time - time;
    }
   }
   else if (isOn && !onState)
@@ -39,6 +43,10 @@ public class LinkedMover : MonoBehaviour
    {
     isMoving = true;
     startTime = Time.time;
+   }
+   else
+   {
+    startTime = Time.time - (duration - time);
    }
   }
  }

@@ -32,6 +32,8 @@ public class LinkedSound : MonoBehaviour
   {
    on = true;
    yield return new WaitForSeconds(emitterOnDelay);
+   if (!on)
+    yield break;
 
    AudioSource[] childSystems = GetComponentsInChildren<AudioSource>();
    foreach (AudioSource go in childSystems)
@@ -46,8 +48,7 @@ public class LinkedSound : MonoBehaviour
 
  IEnumerator Off()
  {
-  // Off does not stop a pending On coroutine; if that fires after this, sounds play although on is
-  // false.
+  // A pending On coroutine sees on cleared after its delay and plays nothing.
   on = false;
   yield return new WaitForSeconds(emitterOffDelay);
 

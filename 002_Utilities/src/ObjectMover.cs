@@ -15,12 +15,12 @@ public class ObjectMover : MonoBehaviour
 	{
 		prevPos = transform.position;
 
-		// Offsets are taken in world space once at Start; objects added to the list later have no
-		// entry and would index past the array.
+		// Offsets are taken in this object's space once at Start; objects added to the list later have
+		// no entry and would index past the array.
 		relativePos = new Vector3[gameObjects.Length];
 		for (int i=0; i<gameObjects.Length; i++)
 		{
-			relativePos[i] = gameObjects[i].transform.position - transform.position;
+			relativePos[i] = transform.InverseTransformDirection(gameObjects[i].transform.position - transform.position);
 		}
 	}
 

@@ -63,10 +63,13 @@ public class ObjectParenter : MonoBehaviour
 
 
 	void OnTriggerExit (Collider other) {
-		if (other.transform.parent == transform) {
-			other.transform.SetParent(null);
+		// The part may carry its collider on a child, as OnTriggerStay finds it.
+		Disassemble disassemble = other.gameObject.GetComponentInParent<Disassemble>();
+		Transform part = disassemble ? disassemble.transform : other.transform;
+		if (part.parent == transform) {
+			part.SetParent(null);
 			foreach (GameObject listener in listeners){
-				if (listener) listener.SendMessage("OnUnparented", other.gameObject, SendMessageOptions.DontRequireReceiver);
+				if (listener) listener.SendMessage("OnUnparented", part.gameObject, SendMessageOptions.DontRequireReceiver);
 			}
 		}
 	}
@@ -74,12 +77,15 @@ public class ObjectParenter : MonoBehaviour
 	void Update ()
 	{
 		// When this host's up axis points sideways or downward (dot with world up at zero or
-		// below), all children are released.
+		// below), all children are released and listeners told.
 		var dotUp = Vector3.Dot(transform.up, Vector3.up);
 		var keepChildren = dotUp > 0;
 		if (!keepChildren) {
 			foreach (Transform child in transform.Cast<Transform>().ToArray()) {
 				child.parent = null;
+				foreach (GameObject listener in listeners){
+					if (listener) listener.SendMessage("OnUnparented", child.gameObject, SendMessageOptions.DontRequireReceiver);
+				}
 			}
 		}
 	}

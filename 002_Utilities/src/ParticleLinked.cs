@@ -48,6 +48,10 @@ public class ParticleLinked : MonoBehaviour
             {
                 // Scaled-time wait; a paused game also holds the emitter start.
                 yield return new WaitForSeconds(this.emitterOnDelay);
+                if (!on)
+                {
+                    yield break;
+                }
             }
 
             ParticleSystem[] childSystems = this.GetComponentsInChildren<ParticleSystem>();

@@ -145,6 +145,23 @@ public class MechanismTests : GameTest {
 		Assert.False(light.enabled || !spare.enabled);
 	}
 
+	[Fact]
+	public void SoundAndSparksTouchedOffWithinTheirOnDelayStayOff() {
+		ParticleLinked sparks = Make<ParticleLinked>();
+		ParticleSystem system = Make<ParticleSystem>(sparks);
+		LinkedSound hum = Make<LinkedSound>();
+		AudioSource source = Make<AudioSource>(hum);
+		source.clip = Clip(10f);
+		sparks.emitterOnDelay = hum.emitterOnDelay = 1f;
+		sparks.emitterOffDelay = hum.emitterOffDelay = 0.2f;
+		Host.RunFrames(1, 0.1f);
+
+		Send(sparks, "OnLinkedTouch", true, false);
+		Send(hum, "OnLinkedTouch", true, false);
+		Host.RunSeconds(1.5f, 0.1f);
+		Assert.False(sparks.on || hum.on || system.isPlaying || source.isPlaying);
+	}
+
 	// Job 3: motors.
 	[Fact]
 	public void MotorSpinsUpDrivesGearAndShaftCoastsDownHeadParks() {
@@ -317,6 +334,23 @@ public class MechanismTests : GameTest {
 		Assert.Equal(0f, dial.transform.localEulerAngles.y, 2);
 	}
 
+	[Fact]
+	public void MoverSwitchedOffMidRunTurnsBackFromWhereItIs() {
+		LinkedMovementCurve door = Make<LinkedMovementCurve>();
+		door.linkedRotationDirection = Vector3.up;
+		door.scaleY = 90f;
+		LinkedMover mover = Make<LinkedMover>();
+		mover.duration = 1f;
+		mover.listeners = Objects(door);
+		Host.RunFrames(1, 0.1f);
+
+		mover.SendMessage("OnLinkedTouch", true);
+		Host.RunFrames(3, 0.1f);
+		mover.SendMessage("OnLinkedTouch", false);
+		Host.RunFrames(1, 0.1f);
+		Assert.Equal(90f * door.curve.Evaluate(0.2f), door.transform.localEulerAngles.y, 2);
+	}
+
 	// Job 5: rules driven by linked events.
 	[Fact]
 	public void RemovedCoverReleasesAndLoosensWhatItHeld() {
@@ -464,6 +498,22 @@ public class MechanismTests : GameTest {
 		Assert.All(parts, p => Assert.Null(p.transform.parent));
 	}
 
+	[Fact]
+	public void TrayLetsGoOfAPartWhoseColliderIsOnAChild() {
+		ObjectParenter tray = Make<ObjectParenter>();
+		Collider inside = tray.gameObject.AddComponent<BoxCollider>();
+		Disassemble cup = Part("Cup", 4);
+		Collider handle = Make<BoxCollider>(cup);
+		cup.gameObject.AddComponent<Rigidbody>();
+		Host.RunFrames(1);
+		TakeOff(cup);
+		Host.Trigger(inside, handle, "Stay");
+		Assert.Same(tray.transform, cup.transform.parent);
+
+		Host.Trigger(inside, handle, "Exit");
+		Assert.Null(cup.transform.parent);
+	}
+
 	// Job 7: timers and clocks; the hundredths are a named fault.
 	static Clock Countdown(string keys) {
 		Clock clock = Make<Clock>();
@@ -604,6 +654,19 @@ public class MechanismTests : GameTest {
 		Object.Destroy(moon);
 		Host.RunFrames(1, 0.02f);
 		Assert.Equal(earth, Physics.gravity);
+	}
+
+	[Fact]
+	public void TurnedLiftHoldsItsCrateWhereItStands() {
+		ObjectMover lift = Make<ObjectMover>();
+		lift.gameObject.AddComponent<BoxCollider>().size = V(4, 2, 4);
+		lift.transform.rotation = Quaternion.Euler(V(0, 90, 0));
+		lift.allowMovement = false;
+		Transform crate = Node();
+		crate.position = V(1, 0.5f, 0);
+		lift.gameObjects = Objects(crate);
+		Host.RunFrames(2);
+		Assert.Equal(0f, Vector3.Distance(V(1, 0.5f, 0), crate.position), 4);
 	}
 
 	// Job 9: underwater.
