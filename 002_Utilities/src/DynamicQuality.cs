@@ -88,9 +88,10 @@ public class DynamicQuality : MonoBehaviour
 				} else {
 					Component comp = target.GetComponent (item.component);
 					// The recursive search takes its type from the target's own component, or else
-					// looks up the name with Type.GetType. Components that are neither a Behaviour
-					// nor a Renderer are left as they are.
-					Component[] nlc = item.recursive ? target.GetComponentsInChildren (comp ? comp.GetType () : System.Type.GetType (item.component)) : new Component[] {comp};
+					// looks up the name with Type.GetType, else as an engine type ("Light" is
+					// UnityEngine.Light). Components that are neither a Behaviour nor a Renderer are
+					// left as they are.
+					Component[] nlc = item.recursive ? target.GetComponentsInChildren (comp ? comp.GetType () : (System.Type.GetType (item.component) ?? typeof(GameObject).Assembly.GetType ("UnityEngine." + item.component))) : new Component[] {comp};
 					foreach (Component nl in nlc) {
 						Behaviour behaviour = nl as Behaviour;
 						Renderer renderer = nl as Renderer;
@@ -108,7 +109,7 @@ public class DynamicQuality : MonoBehaviour
 					target.SetActive (false);
 				} else {
 					Component comp = target.GetComponent (item.component);
-					Component[] nlc = item.recursive ? target.GetComponentsInChildren (comp ? comp.GetType () : System.Type.GetType (item.component)) : new Component[] {comp};
+					Component[] nlc = item.recursive ? target.GetComponentsInChildren (comp ? comp.GetType () : (System.Type.GetType (item.component) ?? typeof(GameObject).Assembly.GetType ("UnityEngine." + item.component))) : new Component[] {comp};
 					foreach (Component nl in nlc) {
 						Behaviour behaviour = nl as Behaviour;
 						Renderer renderer = nl as Renderer;
@@ -123,15 +124,16 @@ public class DynamicQuality : MonoBehaviour
 		} else if (item.qualityAction == "SetProperty") {
 			foreach (GameObject target in item.targets) {
 				Component comp = target.GetComponent (item.component);
-				Component[] nlc = item.recursive ? target.GetComponentsInChildren (comp ? comp.GetType () : System.Type.GetType (item.component)) : new Component[] {comp};
+				Component[] nlc = item.recursive ? target.GetComponentsInChildren (comp ? comp.GetType () : (System.Type.GetType (item.component) ?? typeof(GameObject).Assembly.GetType ("UnityEngine." + item.component))) : new Component[] {comp};
 				foreach (Component nl in nlc) {
 					PropertyInfo prop = nl.GetType ().GetProperty (item.variableName);
-					// variableValue is parsed to match bool, float or int, and float.Parse uses
-					// the current culture's number format. Any other type takes variableObject.
+					// variableValue is parsed to match bool, float or int, and float.Parse reads
+					// a dot as the decimal separator whatever the locale. Any other type takes
+					// variableObject.
 					if (prop.PropertyType == typeof(bool)) {
 						prop.SetValue (nl, bool.Parse (item.variableValue), null);
 					} else if (prop.PropertyType == typeof(float)) {
-						prop.SetValue (nl, float.Parse (item.variableValue), null);
+						prop.SetValue (nl, float.Parse (item.variableValue, System.Globalization.CultureInfo.InvariantCulture), null);
 					} else if (prop.PropertyType == typeof(int)) {
 						prop.SetValue (nl, int.Parse (item.variableValue), null);
 					} else if (prop.PropertyType == typeof(string)) {
@@ -153,13 +155,13 @@ public class DynamicQuality : MonoBehaviour
 		} else if (item.qualityAction == "SetField") {
 			foreach (GameObject target in item.targets) {
 				Component comp = target.GetComponent (item.component);
-				Component[] nlc = item.recursive ? target.GetComponentsInChildren (comp ? comp.GetType () : System.Type.GetType (item.component)) : new Component[] {comp};
+				Component[] nlc = item.recursive ? target.GetComponentsInChildren (comp ? comp.GetType () : (System.Type.GetType (item.component) ?? typeof(GameObject).Assembly.GetType ("UnityEngine." + item.component))) : new Component[] {comp};
 				foreach (Component nl in nlc) {
 					FieldInfo field = nl.GetType ().GetField (item.variableName);
 					if (field.FieldType == typeof(bool)) {
 						field.SetValue (nl, bool.Parse (item.variableValue));
 					} else if (field.FieldType == typeof(float)) {
-						field.SetValue (nl, float.Parse (item.variableValue));
+						field.SetValue (nl, float.Parse (item.variableValue, System.Globalization.CultureInfo.InvariantCulture));
 					} else if (field.FieldType == typeof(int)) {
 						field.SetValue (nl, int.Parse (item.variableValue));
 					} else if (field.FieldType == typeof(string)) {
@@ -179,7 +181,7 @@ public class DynamicQuality : MonoBehaviour
 		} else if (item.qualityAction == "CallMethod") {
 			foreach (GameObject target in item.targets) {
 				Component comp = target.GetComponent (item.component);
-				Component[] nlc = item.recursive ? target.GetComponentsInChildren (comp ? comp.GetType () : System.Type.GetType (item.component)) : new Component[] {comp};
+				Component[] nlc = item.recursive ? target.GetComponentsInChildren (comp ? comp.GetType () : (System.Type.GetType (item.component) ?? typeof(GameObject).Assembly.GetType ("UnityEngine." + item.component))) : new Component[] {comp};
 				foreach (Component nl in nlc) {
 					MethodInfo method = nl.GetType ().GetMethod (item.variableName);
 					// Only parameterless instance methods are invoked.

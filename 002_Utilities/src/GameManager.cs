@@ -92,10 +92,13 @@ public class GameManager {
 		if (IsLevelCompleted())
 			return;
 		
-		// Only an off-to-on change rebases the clock to now. Repeated enables while it is running
-		// keep the first base.
+		// An on-to-off change keeps the time measured so far, and an off-to-on change rebases the
+		// clock so it goes on from that time. Repeated enables while it is running keep the base.
+		if (timerEnable && !enable) {
+			time = Time.time - baseTime;
+		}
 		if (!timerEnable && enable) {
-			baseTime = Time.time;
+			baseTime = Time.time - time;
 		}
 		timerEnable = enable;
 	}

@@ -507,6 +507,25 @@ public class MenuTests : GameTest {
 	}
 
 	[Fact]
+	public void DynamicQualityFindsChildComponentsByShortNameAndReadsDottedValuesInAnyLocale() {
+		System.Globalization.CultureInfo culture = System.Globalization.CultureInfo.CurrentCulture;
+		System.Globalization.CultureInfo.CurrentCulture = new System.Globalization.CultureInfo("de-DE");
+		try {
+			QualitySettings.SetQualityLevel(1, true);
+			GameObject lamp = new GameObject("Lamp");
+			Light bulb = new GameObject("Bulb").AddComponent<Light>();
+			bulb.transform.SetParent(lamp.transform, false);
+			new GameObject("DynamicQuality").AddComponent<DynamicQuality>().qualityList = new[] {
+				new QualityItem { qualityName = "Good", qualityAction = "SetProperty", targets = new[] { lamp }, component = "Light", variableName = "intensity", variableValue = "0.5", recursive = true }
+			};
+			Host.RunFrames(1);
+			Assert.Equal(0.5f, bulb.intensity);
+		} finally {
+			System.Globalization.CultureInfo.CurrentCulture = culture;
+		}
+	}
+
+	[Fact]
 	public void MusicFollowsTheSoundSetting() {
 		GameObject player = new GameObject("MusicPlayer");
 		AudioSource music = player.AddComponent<AudioSource>();

@@ -29,6 +29,24 @@ public class RecordsTests : GameTest {
 	}
 
 	[Fact]
+	public void TimerPausedMidLevelKeepsTheTimeBeforeThePause() {
+		Disassemble lid = Part("Lid", 8);
+		Host.RunFrames(1);
+		GameManager gm = GameManager.GetInstance();
+		gm.OnLoadLevel(5);
+		gm.EnableTimer(true);
+		Host.RunSeconds(40f, 0.5f);
+		gm.EnableTimer(false);
+		Host.RunSeconds(30f, 0.5f);
+		gm.EnableTimer(true);
+		Host.RunSeconds(30f, 0.5f);
+		TakeOff(lid);
+		GameManager fresh = FreshGameManager();
+		fresh.OnLoadLevel(5);
+		Assert.InRange(fresh.GetBestTime(), 70f, 71f);
+	}
+
+	[Fact]
 	public void LevelWithBombUsedKeepsNoRecord() {
 		Disassemble lid = Part("Lid", 8);
 		Host.RunFrames(1);
