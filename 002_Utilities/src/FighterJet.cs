@@ -398,7 +398,9 @@ public class FighterJet : MonoBehaviour {
 				}
 			}
 			foreach(GameObject go in rightRearElevators) {
-				go.SendMessage("OnLinkedRotation", -controlSurfaceAngle, SendMessageOptions.DontRequireReceiver);
+				if(go) {
+					go.SendMessage("OnLinkedRotation", -controlSurfaceAngle, SendMessageOptions.DontRequireReceiver);
+				}
 			}
 			foreach(GameObject go in leftSlats) {
 				if(go) {

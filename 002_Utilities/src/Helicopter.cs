@@ -277,12 +277,12 @@ public class Helicopter : MonoBehaviour {
 			return;
 		}
 
-		// For example a 30 degree collective with multiplier 1 gives 2, so acceleration is 4.
+		// For example a 30 degree collective with multiplier 1 gives 2, so acceleration is 4; at -30 it is -4.
 		directCollective = angle * accelerationMultiplier / 15.0f;
 		if (steer == 0) {
 			steer = 0.00001f;
 		}
-		acceleration = directCollective * directCollective;
+		acceleration = directCollective * Mathf.Abs(directCollective);
 		//start
 		if(angle > 0 && state == HelicopterState.Stopped) {
 				print("collective: "+angle);
@@ -327,9 +327,9 @@ public class Helicopter : MonoBehaviour {
 	// delegate collision events to root - for when joint breaks
 	protected void OnCollisionEnter(Collision collision) {
 		foreach(ContactPoint contact in collision.contacts) {
-			// Stops at the first contact on the root collider itself, which needs no forwarding.
+			// Skips a contact on the root collider itself, which needs no forwarding.
 			if(contact.thisCollider.gameObject == gameObject)
-				break;
+				continue;
 			if(contact.thisCollider.transform.IsChildOf(transform) && contact.thisCollider.gameObject.GetComponent<Disassemble>() != null) {
 				// Only children that can break from collision receive the forwarded event.
 				if(contact.thisCollider.gameObject.GetComponent<Disassemble>().collisionThreshold != Mathf.Infinity) {

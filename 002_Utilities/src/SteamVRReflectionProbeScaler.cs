@@ -24,8 +24,8 @@ public class SteamVRReflectionProbeScaler : MonoBehaviour
             r.center = Vector3.Scale(rCenter, transform.localScale / baseScale);
         }
 
-        // Exact equality test: only a turn of precisely 180 degrees swaps to the reversed probe.
-        if (transform.eulerAngles.y == 180)
+        // A turn of 180 degrees, to the whole degree, swaps to the reversed probe.
+        if (Mathf.RoundToInt(transform.eulerAngles.y) == 180)
         {
             normalReflectionProbe.SetActive(false);
             reverseReflectionProbe.SetActive(true);

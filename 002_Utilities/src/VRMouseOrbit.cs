@@ -194,7 +194,7 @@ public class VRMouseOrbit : MonoBehaviour {
 					int mask2 = LayerMask.GetMask("ShatterTool");
 					int mask = mask1 | mask2;
 					if (Physics.Raycast(ray, out hit, 1000f, mask)) {
-						if (target == FindHitTargetTransform(hit.collider.transform)) {
+						if (FindHitTargetTransform(hit.collider.transform) == target) {
 							target.gameObject.SendMessage("OnTouch", null, SendMessageOptions.DontRequireReceiver);
 						} else {
 							if (target) {
@@ -230,6 +230,9 @@ public class VRMouseOrbit : MonoBehaviour {
 	}
 
 	public void Drag() {
+		if (isDragging) {
+			return;
+		}
 		if ((Input.touchCount > 0 && (mainTouch.phase == TouchPhase.Began || mainTouch.phase == TouchPhase.Moved)) ||
 			(StylusTracker.IsValidTouchPhase() && StylusTracker.touchPhase == TouchPhase.Began) ||
 			(Input.GetMouseButtonDown(0) && StylusTracker.touchPhase == TouchPhase.Moved) ||
@@ -303,8 +306,8 @@ public class VRMouseOrbit : MonoBehaviour {
 								springJoint.connectedBody = connectedBody;
 							}
 
-							// Only one drag coroutine runs per hold; later calls in the same hold
-							// only move the anchor.
+							// Only one drag coroutine runs per hold; Drag returns at once until it
+							// ends.
 							if (!isDragging) {
 								isDragging = true;
 								// The hit distance is fixed for the whole drag, so the anchor

@@ -28,6 +28,7 @@ public class VRUIEnabler : MonoBehaviour {
 	}
 
 	void OnDisable() {
+		Canvas.GetDefaultCanvasMaterial().shader = oriShader;
 		if (ui) {
 			ui.GetComponent<RectTransform>().localScale = oriScale;
 			ui.GetComponent<Canvas>().renderMode = RenderMode.ScreenSpaceOverlay;

@@ -568,6 +568,8 @@ public class WeaponUI : BaseUI
                     timeSlider.value = MapToTimeSlider(Time.timeScale);
                 }
             }
+            // A write that left the slider's value unchanged called no OnTimeSlider, so the flag is cleared here.
+            vrIgnoreTimeslider = false;
         }
     }
 

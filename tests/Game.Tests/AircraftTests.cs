@@ -343,6 +343,20 @@ public class AircraftTests : GameTest {
 		Assert.Equal(heading, t.eulerAngles.y, 1);
 	}
 
+	// A collective lever held up climbs, held down sinks; it reports its angle every frame.
+	[Fact]
+	public void HelicopterClimbsOnTheRaisedCollectiveAndSinksOnTheLoweredOne() {
+		Motor rotor;
+		Helicopter heli = Helicopter(out rotor);
+		for (int i = 0; i < 120; i++) {
+			heli.SendMessage("OnCollective", i < 90 ? 30f : -15f);
+			Host.RunFrames(1);
+			if (i == 89)
+				Assert.Equal(4f, heli.transform.position.y, 3);
+		}
+		Assert.True(heli.transform.position.y < 1f);
+	}
+
 	/// <summary>A drone on the ground, flying from 0 to 3 high, with its propeller and steering part.</summary>
 	static Drone Drone(out Motor propeller) {
 		Drone drone;

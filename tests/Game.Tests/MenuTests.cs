@@ -679,6 +679,12 @@ public class MenuTests : GameTest {
 		Assert.Equal(0f, Vector3.Distance(new Vector3(0f, -5f, -2f), canvas.transform.position), 3);
 		Assert.Equal(0.01f, canvas.transform.localScale.x, 5);
 		Assert.Same(enabler.uiShader, Canvas.GetDefaultCanvasMaterial().shader);
+		// Turned off while the panel shows, it gives the shared canvas material its own shader back, and on again shows the panel.
+		enabler.enabled = false;
+		Assert.Equal("UI/Default", Canvas.GetDefaultCanvasMaterial().shader.name);
+		enabler.enabled = true;
+		Host.RunFrames(1);
+		Assert.Same(enabler.uiShader, Canvas.GetDefaultCanvasMaterial().shader);
 
 		head.transform.rotation = Quaternion.identity;
 		Host.RunFrames(1);

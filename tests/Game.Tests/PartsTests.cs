@@ -580,6 +580,84 @@ public class PartsTests : GameTest {
 		Assert.False(vr.isDragging || lid.IsDragging());
 	}
 
+	/// <summary>The camera's VR gaze, in the VR view (viewing mode 4) after a level's minute, with a hose part at the origin and its segment 2 to the right.</summary>
+	static VRMouseOrbit VRGaze(MouseOrbit orbit, out Disassemble hose, GameObject segment) {
+		VRMouseOrbit vr = orbit.gameObject.AddComponent<VRMouseOrbit>();
+		vr.enabled = false;
+		vr.reticle = new GameObject("Reticle").AddComponent<GvrReticle>();
+		vr.reticle.gameObject.SetActive(false);
+		hose = Piece("Hose", Vector3.zero);
+		segment.layer = LayerMask.NameToLayer("ConcaveRehit");
+		segment.transform.SetParent(hose.transform, false);
+		segment.transform.localPosition = V(2, 0, 0);
+		segment.AddComponent<BoxCollider>();
+		segment.AddComponent<TouchAnim>();
+		segment.AddComponent<TouchAnimSegment>();
+		Load();
+		GameManager.GetInstance().SetViewingMode3D(4);
+		orbit.TurnOn3D(true);
+		return vr;
+	}
+
+	[Fact]
+	public void VRTapOnThePartASegmentsDragWasRedirectedToSelectsItAgain() {
+		MouseOrbit orbit = Camera();
+		GameObject segment = new GameObject("Segment");
+		segment.AddComponent<PrepRigidbody>();
+		Disassemble hose;
+		VRMouseOrbit vr = VRGaze(orbit, out hose, segment);
+		segment.AddComponent<Disassemble>().redirectDrag = hose;
+		Click(Vector3.zero);
+		Assert.Same(hose.transform, vr.target);
+
+		// The segment can't be dragged itself, so the drag goes to the hose, selected without its highlight.
+		Host.RunSeconds(1f);
+		orbit.transform.position = V(2, 0, -10);
+		Host.SetMouseButton(0, true);
+		Host.RunFrames(1);
+		Host.SetMousePosition(V(100, 100, 0));
+		Host.RunFrames(2);
+		Host.SetMouseButton(0, false);
+		Host.RunFrames(1);
+		Assert.False(hose.GetComponent<TouchAnim>().highlightOnSelect);
+
+		// A tap begun with the gaze above the hose and let go on it.
+		orbit.transform.position = V(0, 5, -10);
+		Host.SetMouseButton(0, true);
+		Host.RunFrames(1);
+		orbit.transform.position = hose.transform.position - V(0, 0, 10);
+		Host.SetMouseButton(0, false);
+		Host.RunFrames(1);
+		Assert.Same(hose.transform, vr.target);
+		Assert.True(hose.GetComponent<TouchAnim>().GetSelected() && hose.GetComponent<TouchAnim>().highlightOnSelect);
+	}
+
+	[Fact]
+	public void VRTouchDragKeepsItsPartWhenTheGazeCrossesASegment() {
+		MouseOrbit orbit = Camera();
+		GameObject segment = new GameObject("Segment");
+		Rigidbody segmentBody = segment.AddComponent<Rigidbody>();
+		segmentBody.isKinematic = true;
+		segmentBody.drag = 1f;
+		Disassemble hose;
+		VRMouseOrbit vr = VRGaze(orbit, out hose, segment);
+		Click(Vector3.zero);
+		Assert.Same(hose.transform, vr.target);
+
+		// A finger drags the hose, and the gaze passes over its segment as the finger moves.
+		Vector2 spot = new Vector2(300f, 300f);
+		Host.SetTouches(Finger(0, TouchPhase.Began, spot));
+		Host.RunFrames(1);
+		Assert.Equal(vr.drag, hose.GetComponent<Rigidbody>().drag);
+		orbit.transform.position = V(2, 0, -10);
+		Host.SetTouches(Finger(0, TouchPhase.Moved, spot + new Vector2(50f, 0f), 50f));
+		Host.RunFrames(2);
+		Host.SetTouches();
+		Host.RunFrames(2);
+		Assert.Equal(0f, hose.GetComponent<Rigidbody>().drag);
+		Assert.Equal(1f, segmentBody.drag);
+	}
+
 	[Fact]
 	public void EarClippingCoversAConcavePolygonWhicheverWayItWinds() {
 		Vector3[] shape = { V(0, 0, 0), V(2, 0, 0), V(2, 1, 0), V(1, 1, 0), V(1, 2, 0), V(0, 2, 0) };
