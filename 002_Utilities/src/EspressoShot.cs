@@ -146,10 +146,11 @@ public class EspressoShot : MonoBehaviour {
 			emitter.Stop();
 		}
 		
-		if ( !isOn && offSoundClip && pumpAudioSrc ) {
-			// Pause rather than Stop, so the next shot resumes the loop clip.
+		// Pause rather than Stop, so the next shot resumes the loop clip.
+		if ( pumpAudioSrc )
 			pumpAudioSrc.Pause();
-			
+		
+		if ( !isOn && offSoundClip && pumpAudioSrc ) {
 			GameObject offSoundObject	= new GameObject("Button Off sound");
 			AudioSource offSoundSource	= offSoundObject.AddComponent<AudioSource>();
 			offSoundObject.transform.position	= this.transform.position;

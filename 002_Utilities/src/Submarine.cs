@@ -156,6 +156,8 @@ public class Submarine : MonoBehaviour {
 	}
 	
 	public void OnFireTorpedo() {
+		// The running door cycle keeps its tube index until the door has closed.
+		if(torpedoDoorState != 0) return;
 		// Wraps back to the first tube after the last one fired.
 		if(torpedoIdx == torpedoTubes.Length) torpedoIdx = 0;
 		// Skips empty or destroyed tubes; when none remain, firing does nothing.

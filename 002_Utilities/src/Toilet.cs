@@ -90,7 +90,7 @@ public class Toilet : MonoBehaviour {
 			foreach (ParticleSystem particleSys in particleSystems) {
 				particleSys.Play();
 			}
-			if (!drainAudioSrc.isPlaying) {
+			if (drainAudioSrc&&!drainAudioSrc.isPlaying) {
 				drainAudioSrc.Play();
 			}
 		}
@@ -99,7 +99,7 @@ public class Toilet : MonoBehaviour {
 			foreach (ParticleSystem particleSys in particleSystems) {
 				particleSys.Stop();
 			}
-			if (drainAudioSrc.isPlaying) {
+			if (drainAudioSrc&&drainAudioSrc.isPlaying) {
 				drainAudioSrc.Pause();
 			}
 		}

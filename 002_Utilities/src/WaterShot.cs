@@ -94,8 +94,12 @@ public class WaterShot: MonoBehaviour
     /// </summary>
     public void OnLinkedRotation(float angle)
     {
+        // While off the knob's state is only noted, so a pump started with it open pours at once.
         if (!isOn)
+        {
+            shootWater = angle > 5.0f;
             return;
+        }
         
 		bool flag;
 		if (angle > 5.0f)
@@ -170,6 +174,8 @@ public class WaterShot: MonoBehaviour
 		if (currentTime > 0.0f)
 			yield return 0;
 		
+		TurnOnOffWater();
+		
 		if (isOn && onSoundClip && pumpAudioSrc)
 		{
 			GameObject audioObj = new GameObject("Button On sound");
@@ -209,10 +215,11 @@ public class WaterShot: MonoBehaviour
 		
 		TurnOnOffWater();
 		
+		if (pumpAudioSrc)
+			pumpAudioSrc.Pause();
+		
 		if (!isOn && offSoundClip && pumpAudioSrc)
 		{
-			pumpAudioSrc.Pause();
-			
 			GameObject audioObj = new GameObject("Button Off sound");
 			AudioSource audioSrc = audioObj.AddComponent<AudioSource>();
 			audioObj.transform.position = transform.position;

@@ -280,6 +280,24 @@ public class ApplianceTests : GameTest {
 	}
 
 	[Fact]
+	public void EspressoAndWaterPumpsStopWithTheShotWhenNoOffSoundIsSet() {
+		EspressoShot shot; WaterShot water;
+		using (Host.Suspend()) {
+			Disassemble portafilter = Make<Disassemble>("Portafilter");
+			shot = BuildButton<EspressoShot>("Espresso button", portafilter);
+			water = BuildButton<WaterShot>("Water button", portafilter);
+			shot.offSoundClip = water.offSoundClip = null;
+		}
+		Host.RunFrames(1);
+		shot.SendMessage("OnTouch");
+		water.SendMessage("OnTouch");
+		Host.RunSeconds(1f);
+		Assert.True(Sounding("Pump sound"));
+		Host.RunSeconds(3f);
+		Assert.False(Sounding("Pump sound"));
+	}
+
+	[Fact]
 	public void HotWaterTapFlowsWhileThePumpRunsAndItsKnobIsOpenUntilTheMachineIsTakenApart() {
 		WaterShot water; ParticleSystem stream; Disassemble boiler;
 		using (Host.Suspend()) {
@@ -309,6 +327,24 @@ public class ApplianceTests : GameTest {
 		water.SendMessage("OnLinkedRotation", 40f);
 		Host.RunSeconds(1f);
 		Assert.False(stream.isPlaying);
+	}
+
+	[Fact]
+	public void HotWaterFlowsAsThePumpStartsWithItsKnobAlreadyOpen() {
+		WaterShot water; ParticleSystem stream;
+		using (Host.Suspend()) {
+			Disassemble outlet = Make<Disassemble>("Hot water outlet");
+			stream = Child<ParticleSystem>(outlet, "Water");
+			water = BuildButton<WaterShot>("Water button", outlet);
+		}
+		Host.RunFrames(1);
+		water.SendMessage("OnLinkedRotation", 30f);
+		water.SendMessage("OnTouch");
+		Assert.True(stream.isPlaying);
+		Host.RunSeconds(3.5f);
+		Assert.False(stream.isPlaying);
+		water.SendMessage("OnTouch");
+		Assert.True(stream.isPlaying);
 	}
 
 	/// <summary>A part that must be turned 60 degrees to come off, with its script T.</summary>
@@ -455,6 +491,17 @@ public class ApplianceTests : GameTest {
 		Assert.False(inlet.IsOn());
 		Assert.InRange(toilet.cistern.volume, 9.9f, 10f);
 		Assert.False(toilet.overflowValve.GetComponentInChildren<ParticleSystem>().isPlaying);
+	}
+
+	[Fact]
+	public void ToiletWithoutADrainSoundStillSetsItsInletSpray() {
+		Toilet toilet; Tap inlet; ParticleSystem bowlFlush, cisternFlush;
+		using (Host.Suspend()) {
+			toilet = BuildToilet(out inlet, out bowlFlush, out cisternFlush);
+			toilet.drainSoundClip = null;
+		}
+		Host.RunFrames(2);
+		Assert.Equal(0.3f, toilet.inletValve.GetComponentInChildren<ParticleSystem>().startLifetime, 4);
 	}
 
 	[Fact]

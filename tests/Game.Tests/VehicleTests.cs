@@ -316,6 +316,20 @@ public class VehicleTests : GameTest {
 	}
 
 	[Fact]
+	public void SubmarineIgnoresFireWhileItsDoorClosesBehindATubeThatCameOff() {
+		Disassemble tube = Part("Tube", 4);
+		Submarine sub = BuildSubmarine(tube.gameObject);
+		Collider door = sub.torpedoDoors[0].GetComponent<Collider>();
+		Host.RunFrames(1);
+		sub.SendMessage("OnFireTorpedo");
+		Host.RunSeconds(1.2f);
+		TakeOff(tube);
+		sub.SendMessage("OnFireTorpedo");
+		Host.RunSeconds(1f);
+		Assert.True(door.enabled);
+	}
+
+	[Fact]
 	public void SubmarineThrottlesPushAlikeAndItsDiveStopsAtMaxDepth() {
 		Submarine sub = BuildSubmarine();
 		Host.RunFrames(1);
