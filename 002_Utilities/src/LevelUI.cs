@@ -904,6 +904,8 @@ public class LevelUI : BaseUI
                     timeSlider.value = MapToTimeSlider(Time.timeScale);
                 }
             }           
+            // A write that left the slider's value unchanged called no OnTimeSlider, so the flag is cleared here.
+            vrIgnoreTimeslider = false;
         }
     }
 

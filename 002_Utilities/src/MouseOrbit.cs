@@ -204,7 +204,7 @@ public class MouseOrbit : MonoBehaviour {
 				int lmTouch = LayerMask.GetMask("ConcaveRehit") | LayerMask.GetMask("ShatterTool");
 				RaycastHit hit;
 				if (Physics.Raycast (ray, out hit, 1000.0f, lmTouch)) {
-					if (target == FindHitTargetTransform(hit.collider.transform)) {
+					if (FindHitTargetTransform(hit.collider.transform) == target) {
 						target.gameObject.SendMessage ("OnTouch", null, SendMessageOptions.DontRequireReceiver);
 					} else {
 						if (target) {
