@@ -610,19 +610,24 @@ public class VehicleTests : GameTest {
 		Assert.False(first);
 	}
 
-	[Fact]
-	public void CeasingFireMidBurstLeavesTheNextBurstWhole() {
-		ProjectileLauncher launcher;
-		Listener listener;
+	/// <summary>A rifle firing bursts of repeatCount shots 0.1 s apart, telling the listener.</summary>
+	static ProjectileLauncher Rifle(int repeatCount, out Listener listener) {
 		using (Host.Suspend()) {
 			listener = Linked("Listener");
-			launcher = new GameObject("Rifle").AddComponent<ProjectileLauncher>();
+			ProjectileLauncher launcher = new GameObject("Rifle").AddComponent<ProjectileLauncher>();
 			launcher.projectilePrefab = Shell("Bullet", Vector3.zero);
 			launcher.launchListeners = new GameObject[] { listener.gameObject };
 			launcher.launchBlast = new ParticleSystem[0];
-			launcher.repeatCount = 2;
+			launcher.repeatCount = repeatCount;
 			launcher.repeatDelay = 0.1f;
+			return launcher;
 		}
+	}
+
+	[Fact]
+	public void CeasingFireMidBurstLeavesTheNextBurstWhole() {
+		Listener listener;
+		ProjectileLauncher launcher = Rifle(2, out listener);
 		Host.RunFrames(1);
 		launcher.SendMessage("OnLinkedTouch", (object)true);
 		Host.RunSeconds(0.15f);
@@ -635,17 +640,8 @@ public class VehicleTests : GameTest {
 
 	[Fact]
 	public void WithTheMagazineOutOnlyTheChamberedRoundFiresUntilReloaded() {
-		ProjectileLauncher launcher;
 		Listener listener;
-		using (Host.Suspend()) {
-			listener = Linked("Listener");
-			launcher = new GameObject("Rifle").AddComponent<ProjectileLauncher>();
-			launcher.projectilePrefab = Shell("Bullet", Vector3.zero);
-			launcher.launchListeners = new GameObject[] { listener.gameObject };
-			launcher.launchBlast = new ParticleSystem[0];
-			launcher.repeatCount = 3;
-			launcher.repeatDelay = 0.1f;
-		}
+		ProjectileLauncher launcher = Rifle(3, out listener);
 		Host.RunFrames(1);
 		launcher.SendMessage("OnMagazineUnloaded");
 		launcher.OnBomb();
