@@ -65,7 +65,7 @@ namespace PelvoVik
 
         public static event Action<string> FailedToReceiveAdEvent;
 
-        public static void CreateBanner(string adUnitId, PelvoVik.AdFormat adFormat, PelvoVik.AdHorizontalAlignment horizontalAlignment, PelvoVik.AdVerticalAlignment verticalAlignment, bool enableTestMode)
+        public static void CreateBanner(string adUnitId, AdFormat adFormat, AdHorizontalAlignment horizontalAlignment, AdVerticalAlignment verticalAlignment, bool enableTestMode)
         {
         }
 
