@@ -14,7 +14,7 @@ public class MusicPlayer : MonoBehaviour {
     protected void Start () {
    
    
-		audioSrc=GetComponent<AudioSource>() as AudioSource;
+		audioSrc=GetComponent<AudioSource>();
 
         RefreshState();
         
