@@ -274,23 +274,23 @@ public class Disassemble : MonoBehaviour {
 		foreach (Collider childCollider in GetComponentsInChildren<Collider>()) {
 			childCollider.enabled = true;
 		}
-		Transform disTransform = transform.parent;
-		if (disTransform) {
+		Transform parentTransform = transform.parent;
+		if (parentTransform) {
 			// The part leaves its parent only when the parent is a physics body or sits on layer
 			// 2, so that parts nested in plain grouping transforms stay where they are.
-			if (disTransform.GetComponent<Rigidbody> () || disTransform.GetComponent<PrepRigidbody> () || disTransform.gameObject.layer == 2) {
+			if (parentTransform.GetComponent<Rigidbody> () || parentTransform.GetComponent<PrepRigidbody> () || parentTransform.gameObject.layer == 2) {
 				UnParent ();
 			}
 		}
 
 		if (breakJoints) {
-			if (disTransform) {
-				foreach (Joint joint in disTransform.GetComponents<Joint>()) {
+			if (parentTransform) {
+				foreach (Joint joint in parentTransform.GetComponents<Joint>()) {
 					// Joints on the parent that hold this body are broken, and the parent is told
 					// through OnJointBreak.
 					if (joint.connectedBody == rigid) {
 						joint.connectedBody = null;
-						disTransform.gameObject.SendMessage ("OnJointBreak", joint.breakForce, SendMessageOptions.DontRequireReceiver);
+						parentTransform.gameObject.SendMessage ("OnJointBreak", joint.breakForce, SendMessageOptions.DontRequireReceiver);
 						Destroy (joint);
 					}
 				}
