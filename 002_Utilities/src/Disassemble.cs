@@ -228,9 +228,9 @@ public class Disassemble : MonoBehaviour {
 		this.explodingObjects.Clear ();
 		foreach (Collider explodeCollider in explodingObjects) {
 			if (explodeCollider) {
-				Transform explodeRigidly = Bomb.FindHitTargetTransform (explodeCollider.transform);
-				if (explodeRigidly) {
-					this.explodingObjects.Add (explodeRigidly.gameObject);
+				Transform hitTarget = Bomb.FindHitTargetTransform (explodeCollider.transform);
+				if (hitTarget) {
+					this.explodingObjects.Add (hitTarget.gameObject);
 				}
 			}
 		}
