@@ -588,7 +588,7 @@ public class Disassemble : MonoBehaviour {
 						}
 						colliderPlaceholder.SetActive (true);
 					} else {
-						colliderPlaceholder = Instantiate (gameObject, transform.parent) as GameObject;
+						colliderPlaceholder = Instantiate (gameObject, transform.parent);
 						if (colliderPlaceholder.GetComponentInChildren<Camera> ()) {
 							Destroy (colliderPlaceholder.GetComponentInChildren<Camera> ().gameObject);
 						}
