@@ -32,9 +32,9 @@ public class EspressoShot : MonoBehaviour {
 	protected void Start() {
 		// Without a pump clip, no on or off sounds play either.
 		if ( pumpSoundClip ) {
-			GameObject tempGameObject = new GameObject("Pump sound");
-			pumpAudioSrc	= tempGameObject.AddComponent<AudioSource>();
-			tempGameObject.transform.position = this.transform.position;
+			GameObject pumpSoundObject = new GameObject("Pump sound");
+			pumpAudioSrc	= pumpSoundObject.AddComponent<AudioSource>();
+			pumpSoundObject.transform.position = this.transform.position;
 			pumpAudioSrc.playOnAwake= false;
 			pumpAudioSrc.loop	   = true;
 			pumpAudioSrc.clip	   = pumpSoundClip;
@@ -51,8 +51,8 @@ public class EspressoShot : MonoBehaviour {
 		StartCoroutine(TurnOnOffEspresso());
 		
 		// Other buttons are locked while a shot runs and unlocked when it is stopped.
-		foreach ( GameObject arog in otherButtons )
-			arog.SendMessage("OnButtonEnable", !isOn, SendMessageOptions.DontRequireReceiver);
+		foreach ( GameObject otherButton in otherButtons )
+			otherButton.SendMessage("OnButtonEnable", !isOn, SendMessageOptions.DontRequireReceiver);
 	}
 	
 	public void OnButtonEnable( bool isEnable ) {
@@ -165,7 +165,7 @@ public class EspressoShot : MonoBehaviour {
 		
 		// Once disassembled, the other buttons are not unlocked from here.
 		if ( !disassembled )
-			foreach ( GameObject arog in otherButtons )
-				arog.SendMessage("OnButtonEnable", !isOn, SendMessageOptions.DontRequireReceiver);
+			foreach ( GameObject otherButton in otherButtons )
+				otherButton.SendMessage("OnButtonEnable", !isOn, SendMessageOptions.DontRequireReceiver);
 	}
 }
