@@ -154,19 +154,18 @@ public class Drone : MonoBehaviour {
 					if (turn == 0) turn = 0.00001f;
 					
 					float drift = 1.5f * steerMultiplier * flyTime;
-					Vector3 temp = new Vector3(drift, transform.localEulerAngles.y, turn);
-					transform.localEulerAngles = temp;
+					transform.localEulerAngles = new Vector3(drift, transform.localEulerAngles.y, turn);
 					
-					if (Mathf.Abs(flyTime) > 5.0f) transform.Translate(0, 0, 0.1f*Mathf.Sin(Mathf.PI/180.0f * flyTime), Space.World);
+					if (Mathf.Abs(flyTime) > 5.0f) transform.Translate(0, 0, 0.1f*Mathf.Sin(Mathf.Deg2Rad * flyTime), Space.World);
 					if (Mathf.Abs(turn) > 0.01f) transform.Translate(-0.1f*turn*Time.deltaTime,0,0,Space.World);
 				}
 			}
 
-			Vector3 temp2 = relativeVelocity + acceleration * forwardDirection * Time.deltaTime - drag * relativeVelocity;
+			Vector3 nextVelocity = relativeVelocity + acceleration * forwardDirection * Time.deltaTime - drag * relativeVelocity;
 			// relativeVelocity is a per-step displacement, so dividing by deltaTime gives speed; a
 			// step that would reach topSpeed is discarded, not capped.
-			if (temp2.magnitude / Time.deltaTime < topSpeed) {
-				relativeVelocity = temp2;
+			if (nextVelocity.magnitude / Time.deltaTime < topSpeed) {
+				relativeVelocity = nextVelocity;
 			}
 
 			if (relativeVelocity.magnitude/Time.deltaTime <= 0.01f) relativeVelocity = Vector3.zero;
