@@ -93,8 +93,7 @@ public class Drone : MonoBehaviour {
 			foreach (GameObject g in propellers) g.SendMessage("OnLinkedTouch", false, SendMessageOptions.DontRequireReceiver);
 			
 			Disassemble d = GetComponent<Disassemble>();
-			// Called twice, the same as in the shown code, so the part advances two disassemble
-			// steps in one call.
+			// Called twice, so the part advances two disassemble steps in one call.
 			if (d) { d.OnDisassemble(); d.OnDisassemble(); }
 		}
 	}
