@@ -146,7 +146,7 @@ public class Blender : MonoBehaviour
                 // Motor Audio control
                 if(motorAudioSrc)
                 {
-                    motorAudioSrc.pitch = (float)speed/400;
+                    motorAudioSrc.pitch = speed/400;
                     // The motor starts a quarter second after the click sound.
                     yield return new WaitForSeconds(.25f);
                     motorAudioSrc.Play();
