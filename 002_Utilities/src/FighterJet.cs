@@ -97,14 +97,14 @@ public class FighterJet : MonoBehaviour {
 	/// and X and scaling by the angle in degrees. For example, 20 degrees about an axis of (0.6, 0,
 	/// 0.8) gives a roll of 16 and a pitch of 12.
 	/// </summary>
-	public void OnJoystickRotation(Quaternion angle) {
-		float angel;
-		Vector3 axes;
-		angle.ToAngleAxis(out angel, out axes);
-		float roll = Vector3.Dot(axes, Vector3.forward);
-		float pitch = Vector3.Dot(axes, Vector3.right);
-		directRoll = roll * angel;
-		directPitch = pitch * angel;
+	public void OnJoystickRotation(Quaternion rotation) {
+		float angle;
+		Vector3 axis;
+		rotation.ToAngleAxis(out angle, out axis);
+		float roll = Vector3.Dot(axis, Vector3.forward);
+		float pitch = Vector3.Dot(axis, Vector3.right);
+		directRoll = roll * angle;
+		directPitch = pitch * angle;
 	}
 
 	public void OnThrottle(float throttle) {
@@ -619,7 +619,7 @@ public class FighterJet : MonoBehaviour {
 	}
 
 	public void OnEject(DisassembleState state) {
-		bool needDelay = false;
+		bool canopyGone = false;
 		if(state == DisassembleState.Disassembled) {
 			// Null entries are skipped; the canopy must carry a Disassemble component.
 			foreach(GameObject go in canopyJettison) {
@@ -630,7 +630,7 @@ public class FighterJet : MonoBehaviour {
 				Disassemble disassemble = go.GetComponent<Disassemble>();
 				if(disassemble.GetDisassembleState() == DisassembleState.Disassembled) {
 					// A canopy that is already gone means the seats can fire immediately.
-					needDelay = true;
+					canopyGone = true;
 				} else {
 					if(disassemble) {
 						disassemble.OnDisassemble();
@@ -651,7 +651,7 @@ public class FighterJet : MonoBehaviour {
 					}
 				}
 			}
-			if(needDelay) {
+			if(canopyGone) {
 				StartCoroutine(EjectSeat(0));
 			} else {
 				// Gives a freshly jettisoned canopy half a second to clear before the seats fire.
