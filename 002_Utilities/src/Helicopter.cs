@@ -104,17 +104,17 @@ public class Helicopter : MonoBehaviour {
 		}
 
 		// Each call adds 5 times deltatime; the roll is only kept while it stays below flyAngle.
-		float prevSteer = tempSteer + (5.0f * deltatime);
+		float nextSteer = tempSteer + (5.0f * deltatime);
 		
 		if(deltatime > 0) {
 			directCyclicX = 0;
-			if(Mathf.Abs(prevSteer) < flyAngle)
-				tempSteer = prevSteer;
+			if(Mathf.Abs(nextSteer) < flyAngle)
+				tempSteer = nextSteer;
 		}
 		else if(leftCyclicTime == 0) {
-				prevSteer = tempSteer + directCyclicX;
-				if(Mathf.Abs(prevSteer) < flyAngle)
-					tempSteer = prevSteer;
+				nextSteer = tempSteer + directCyclicX;
+				if(Mathf.Abs(nextSteer) < flyAngle)
+					tempSteer = nextSteer;
 		}
 	}
 	// steer left or roll left
@@ -129,17 +129,17 @@ public class Helicopter : MonoBehaviour {
 		if (!CheckPrerequisites())
 			return;
 		
-		float prevSteer = tempSteer - (5.0f * deltatime);
+		float nextSteer = tempSteer - (5.0f * deltatime);
 		
 		if(deltatime > 0) {
 			directCyclicX = 0;
-			if(Mathf.Abs(prevSteer) < flyAngle)
-				tempSteer = prevSteer;
+			if(Mathf.Abs(nextSteer) < flyAngle)
+				tempSteer = nextSteer;
 		}
 		else if(rightCyclicTime == 0) {
-			prevSteer = tempSteer + directCyclicX;
-			if(Mathf.Abs(prevSteer) < flyAngle)
-				tempSteer = prevSteer;
+			nextSteer = tempSteer + directCyclicX;
+			if(Mathf.Abs(nextSteer) < flyAngle)
+				tempSteer = nextSteer;
 		}
 	}
 	// forward cyclic or collective
@@ -256,10 +256,10 @@ public class Helicopter : MonoBehaviour {
 			}
 		}
 	}
-	public void OnCyclic(Quaternion angle){
+	public void OnCyclic(Quaternion rotation){
 		float angleTotal;
 		Vector3 axis;
-		angle.ToAngleAxis(out angleTotal, out axis);
+		rotation.ToAngleAxis(out angleTotal, out axis);
 
 		float xAmount = Vector3.Dot(axis, Vector3.forward);
 		float zAmount = Vector3.Dot(axis, Vector3.left);
