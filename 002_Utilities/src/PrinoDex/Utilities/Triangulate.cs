@@ -33,11 +33,11 @@ namespace PrinoDex.Utilities {
 			var currentVertexCount = n;
 			// This is the retry budget. If 2 * count candidates fail in a row, the polygon cannot
 			// be clipped further, and the partial result is returned without reversing.
-			var nVertices = 2 * currentVertexCount;
+			var retryBudget = 2 * currentVertexCount;
 			var numberOfTriangles = 0;
 			var m = currentVertexCount - 1;
 			while (currentVertexCount > 2) {
-				if (nVertices-- <= 0) {
+				if (retryBudget-- <= 0) {
 					return result.ToArray();
 				}
 				var a = m;
@@ -57,10 +57,10 @@ namespace PrinoDex.Utilities {
 				if (Snip(a, m, b, currentVertexCount, triangleVertexIndexReferences)) {
 					var aVertexIndex = triangleVertexIndexReferences[a];
 					var bVertexIndex = triangleVertexIndexReferences[m];
-					var cVertexInded = triangleVertexIndexReferences[b];
+					var cVertexIndex = triangleVertexIndexReferences[b];
 					result.Add(aVertexIndex);
 					result.Add(bVertexIndex);
-					result.Add(cVertexInded);
+					result.Add(cVertexIndex);
 					numberOfTriangles++;
 					// Removes the ear tip by shifting later entries left, then resets the retry
 					// budget.
@@ -70,7 +70,7 @@ namespace PrinoDex.Utilities {
 						index++;
 					}
 					currentVertexCount--;
-					nVertices = 2 * currentVertexCount;
+					retryBudget = 2 * currentVertexCount;
 				}
 			}
 			// Reverses the triangle order and each triangle's winding, e.g. [0,1,2,0,2,3] becomes
