@@ -18,7 +18,7 @@ public class Tap : MonoBehaviour {
 	private bool stopperOn = true;
 	private bool sinkHasWater;
 
-	private Disassemble pipeTarget0;
+	private Disassemble drainPipe;
 
 	// Use this for initialization
 	protected void Start () {
@@ -139,18 +139,18 @@ public class Tap : MonoBehaviour {
 		// handled below.
 		if (!stopperOn) {
 			for (int i=1;i<pipeTargets.Length;i++) {
-				pipeTarget0 = pipeTargets[i];
+				drainPipe = pipeTargets[i];
 				if (i<pipeTargets.Length-1&&pipeTargets[i+1].GetDisassembled()) {
 					break;
 				}
 			}
 			// The drain runs while the tap is on or the sink still holds water.
 			waterDraining = isOn||sinkHasWater;
-			ParticleEmitter[] emitters = pipeTarget0.GetComponentsInChildren<ParticleEmitter>();
+			ParticleEmitter[] emitters = drainPipe.GetComponentsInChildren<ParticleEmitter>();
 			foreach (ParticleEmitter emitter in emitters) {
 				emitter.emit = waterDraining;
 			}
-			ParticleSystem[] particleSystems = pipeTarget0.GetComponentsInChildren<ParticleSystem>();
+			ParticleSystem[] particleSystems = drainPipe.GetComponentsInChildren<ParticleSystem>();
 			foreach (ParticleSystem particleSys in particleSystems) {
 				if (waterDraining) {
 					particleSys.Play();
