@@ -58,10 +58,10 @@ public class LinkedCrash : MonoBehaviour {
         {
             if (other.gameObject == obj)
             {
-                // exe is true only while at least one listed part is still Assembled. Sound and
+                // anyAssembled is true only while at least one listed part is still Assembled. Sound and
                 // listener messages therefore stop once everything is apart, while enableThese
                 // still runs on every hit.
-                bool exe = false;
+                bool anyAssembled = false;
                 foreach (GameObject itm in disassembleThese)
                 {
                     if (itm == null)
@@ -69,11 +69,11 @@ public class LinkedCrash : MonoBehaviour {
                     Disassemble itmDis = itm.GetComponent<Disassemble>();
                     if (itmDis && itmDis.GetDisassembleState() == DisassembleState.Assembled)
                     {
-                        exe = true;
+                        anyAssembled = true;
                         diss.Add(itmDis);
                     }
                 }
-                if (exe)
+                if (anyAssembled)
                 {
                     StartCoroutine(DoLinkedCrash(diss));
                     // Crash sound to indicate crash effect.
@@ -92,11 +92,11 @@ public class LinkedCrash : MonoBehaviour {
                         Destroy(go, source.clip.length);
                     }
 
-                    foreach (GameObject obj2 in listeners)
+                    foreach (GameObject listener in listeners)
                     {
-                        if (obj2)
+                        if (listener)
                         {
-                            obj2.SendMessage("OnLinkedCrash", obj, SendMessageOptions.DontRequireReceiver);
+                            listener.SendMessage("OnLinkedCrash", obj, SendMessageOptions.DontRequireReceiver);
                         }
                     }
                 }
