@@ -80,10 +80,10 @@ public class Hose : MonoBehaviour {
 		bool isOtherSelected = false;
 		// The hose is shown as selected while any other segment of it is selected.
 		foreach(TouchAnimSegment anim in GetComponentsInChildren(typeof(TouchAnimSegment))) {
-			TouchAnim anmn = (TouchAnim)anim.GetComponent(typeof(TouchAnim));
-			if(anmn == myTouch)
+			TouchAnim touchAnim = (TouchAnim)anim.GetComponent(typeof(TouchAnim));
+			if(touchAnim == myTouch)
 				continue;
-			if(anmn.GetSelected()) {
+			if(touchAnim.GetSelected()) {
 				isOtherSelected = true;
 				break;
 			}
