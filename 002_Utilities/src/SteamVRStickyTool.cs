@@ -185,11 +185,11 @@ public class SteamVRStickyTool : SteamVRTool {
         Dictionary<Collider, RaycastHit> hits = new Dictionary<Collider, RaycastHit>();
 
         // The mask takes Ignore Raycast plus the two named layers.
-        LayerMask towerJointsMask = LayerMask.GetMask("ConcaveRehit");
+        LayerMask concaveRehitMask = LayerMask.GetMask("ConcaveRehit");
         LayerMask shatterToolMask = LayerMask.GetMask("ShatterTool");
 
 
-        int mask = 1 << 2 | towerJointsMask | shatterToolMask;
+        int mask = 1 << 2 | concaveRehitMask | shatterToolMask;
 
         Transform raycastTransform = GetComponent<SteamVRMouseOrbit>().sphereCast;
         Transform[] raycasts = GetComponent<SteamVRMouseOrbit>().raycastOrigins;
