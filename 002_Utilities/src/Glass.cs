@@ -83,12 +83,12 @@ public class Glass : MonoBehaviour {
 			emitter.transform.parent = null;
 			emitter.emit = true;
 		}
-		ParticleSystem[] emitters2 = GetComponentsInChildren<ParticleSystem>();
-		foreach(ParticleSystem emitter in emitters2) {
+		ParticleSystem[] particleSystems = GetComponentsInChildren<ParticleSystem>();
+		foreach(ParticleSystem emitter in particleSystems) {
 			if (noCollide)
 			{
-                var col2 = emitter.collision;
-                col2.enabled = false;
+                var collisionModule = emitter.collision;
+                collisionModule.enabled = false;
 			}
 			emitter.transform.parent = null;
 			emitter.Play ();
