@@ -501,8 +501,8 @@ public class LevelUI : BaseUI
             // and takes the bomb's world scale.
             GameObject concave = new GameObject(activeBomb.name + "_Concave");
             concave.layer = LayerMask.NameToLayer("ConcaveRehit");
-            ConcaveRehit parentObject = concave.AddComponent<ConcaveRehit>();
-            parentObject.parentObject = activeBomb;
+            ConcaveRehit concaveRehit = concave.AddComponent<ConcaveRehit>();
+            concaveRehit.parentObject = activeBomb;
             
             MeshFilter bombMesh = activeBomb.GetComponent<MeshFilter>();
             MeshCollider bombMeshCollider = concave.AddComponent<MeshCollider>();
@@ -540,10 +540,10 @@ public class LevelUI : BaseUI
         isComplete = false;
         // The current scene is reloaded through a loading screen that returns to the main menu.
         GameObject loadingScreenObj = (GameObject)Instantiate(loadingScreen, Vector3.zero, Quaternion.identity);
-        LoadingUI loadingScreen2 = loadingScreenObj.GetComponent<LoadingUI>();
-        loadingScreen2.SetLoadingLevel(SceneManager.GetActiveScene().name);
-        loadingScreen2.previousGui = mainMenu;
-        loadingScreen2.PushActiveGUI(mainMenu, loadingScreenObj);
+        LoadingUI loadingUI = loadingScreenObj.GetComponent<LoadingUI>();
+        loadingUI.SetLoadingLevel(SceneManager.GetActiveScene().name);
+        loadingUI.previousGui = mainMenu;
+        loadingUI.PushActiveGUI(mainMenu, loadingScreenObj);
     }
 
     protected void OnGUI()
