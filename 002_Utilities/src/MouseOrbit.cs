@@ -66,7 +66,7 @@ public class MouseOrbit : MonoBehaviour {
 
 		// This copy of the main camera renders the second eye. Components that would duplicate
 		// audio, input handling or VR and UI behaviour are removed from it.
-		secondaryCamera = (Camera)GameObject.Instantiate(Camera.main);
+		secondaryCamera = GameObject.Instantiate(Camera.main);
 		AudioListener audioListener = secondaryCamera.GetComponent<AudioListener>();
 		Destroy (audioListener);
 		MouseOrbit mouseOrbit = secondaryCamera.GetComponent<MouseOrbit>();
@@ -251,23 +251,21 @@ public class MouseOrbit : MonoBehaviour {
 						// keeps the factor at 1.
 						cameraTargetScale = realDeltaTime / mainTouch.deltaTime;
 					}
-					cameraTarget.transform.RotateAround (base.transform.position, Vector3.up, mainTouch.deltaPosition.x * 0.5f / scale * cameraTargetScale);
-					cameraTarget.transform.RotateAround (base.transform.position, base.transform.right, -(mainTouch.deltaPosition.y * 0.5f / scale) * cameraTargetScale);
+					cameraTarget.transform.RotateAround (transform.position, Vector3.up, mainTouch.deltaPosition.x * 0.5f / scale * cameraTargetScale);
+					cameraTarget.transform.RotateAround (transform.position, transform.right, -(mainTouch.deltaPosition.y * 0.5f / scale) * cameraTargetScale);
 				} else if (Input.touchCount == 2 && hitCameraLook == 0) {
 					if (mainTouch.deltaTime != 0 && strafeTouch.deltaTime != 0) {
-						Vector2 tpos0 = mainTouch.position;
-						Vector2 tpos1 = strafeTouch.position;
-						Vector2 ds = tpos0 - tpos1;
+						Vector2 spread = mainTouch.position - strafeTouch.position;
 						// This backs each touch up by the part of its delta that falls within this
-						// frame's real time, so ds2 is the finger spread at the earlier sample.
+						// frame's real time, so prevSpread is the finger spread at the earlier sample.
 						// For example, 20 px over a 0.02 s touch interval with 0.01 s of real
 						// delta puts the point 10 px back.
-						Vector2 ds0 = mainTouch.position - mainTouch.deltaPosition * realDeltaTime / mainTouch.deltaTime;
-						Vector2 ds1 = strafeTouch.position - strafeTouch.deltaPosition * realDeltaTime / strafeTouch.deltaTime;
-						Vector2 ds2 = ds0 - ds1;
+						Vector2 prevMain = mainTouch.position - mainTouch.deltaPosition * realDeltaTime / mainTouch.deltaTime;
+						Vector2 prevStrafe = strafeTouch.position - strafeTouch.deltaPosition * realDeltaTime / strafeTouch.deltaTime;
+						Vector2 prevSpread = prevMain - prevStrafe;
 						// This is positive when the fingers spread apart, which moves the camera
 						// toward the target. The 0.4 and the scale set the pixel-to-unit gain.
-						float moveDist = (ds.magnitude - ds2.magnitude) * 0.4f / scale;
+						float moveDist = (spread.magnitude - prevSpread.magnitude) * 0.4f / scale;
 						Vector3 moveVec = transform.position - cameraTarget.position;
 						// The step grows with the cube root of distance over 15000, so far views
 						// zoom faster. At 120 units the factor is 0.5; at 15 units it is 0.1.
@@ -308,10 +306,10 @@ public class MouseOrbit : MonoBehaviour {
 		StrafeCamera (GetInputMousePosition());
 
 		Vector3 diff = transform.position - (cameraTarget == null ? Vector3.zero : cameraTarget.position);
-		Vector3 moveVec1 = -diff.normalized * Input.GetAxis("Mouse ScrollWheel") * 5f;
-		diff = diff + moveVec1;
+		Vector3 scrollStep = -diff.normalized * Input.GetAxis("Mouse ScrollWheel") * 5f;
+		diff = diff + scrollStep;
 		if (diff.magnitude > distanceMin && diff.magnitude < distanceMax) {
-			transform.Translate(moveVec1, Space.World);
+			transform.Translate(scrollStep, Space.World);
 		}
 		
 		// After strafing, both touches point at the main touch until the next frame reassigns
