@@ -27,9 +27,9 @@ public class WaterShot: MonoBehaviour
     {
 		if (pumpSoundClip)
 		{
-			GameObject MySoundFXEmitter = new GameObject("Pump sound");
-			pumpAudioSrc = MySoundFXEmitter.AddComponent<AudioSource>();
-			MySoundFXEmitter.transform.position = transform.position;
+			GameObject pumpSoundObject = new GameObject("Pump sound");
+			pumpAudioSrc = pumpSoundObject.AddComponent<AudioSource>();
+			pumpSoundObject.transform.position = transform.position;
 			pumpAudioSrc.playOnAwake = false;
 			pumpAudioSrc.loop = true;
 			pumpAudioSrc.clip = pumpSoundClip;
@@ -101,15 +101,15 @@ public class WaterShot: MonoBehaviour
             return;
         }
         
-		bool flag;
+		bool knobOpen;
 		if (angle > 5.0f)
-			flag = true;
+			knobOpen = true;
 		else
-			flag = false;
+			knobOpen = false;
 		
-		if (flag != shootWater)
+		if (knobOpen != shootWater)
 		{
-			shootWater = flag;
+			shootWater = knobOpen;
 			TurnOnOffWater();
 		}
     }
