@@ -214,9 +214,9 @@ public class Hoverboard : MonoBehaviour
 				// Each step adds acceleration and removes dragMultiplier of the current velocity;
 				// drag 0.01 takes off 1% per step. The result is kept only if its z speed stays
 				// below topSpeed; otherwise the old velocity stays.
-				Vector3 temp = relativeVelocity + ( acceleration * forwardDirection * Time.deltaTime ) - ( dragMultiplier * relativeVelocity );
-				if(Mathf.Abs((temp.z / Time.deltaTime)) < topSpeed)
-					relativeVelocity = temp;
+				Vector3 nextVelocity = relativeVelocity + ( acceleration * forwardDirection * Time.deltaTime ) - ( dragMultiplier * relativeVelocity );
+				if(Mathf.Abs((nextVelocity.z / Time.deltaTime)) < topSpeed)
+					relativeVelocity = nextVelocity;
 				// Near-zero speed snaps to zero so the board stops instead of creeping.
 				if (Mathf.Abs(relativeVelocity.z / Time.deltaTime) <= 0.1f)
 					relativeVelocity = Vector3.zero;
@@ -226,11 +226,11 @@ public class Hoverboard : MonoBehaviour
 				globalVelocity = Vector3.ProjectOnPlane(globalVelocity, Vector3.up);
 				tankBody.transform.Translate( globalVelocity, Space.World);
 				
-				float steer = turnSpeedMultiplier * Mathf.Abs(tempSteer);
+				float turnSpeed = turnSpeedMultiplier * Mathf.Abs(tempSteer);
 				// The pivot is shifted sideways by turnRadiusMultiplier toward the turn. With
 				// tempSteer 0 the angle is zero, so no turn happens even though Mathf.Sign(0) is
 				// 1.
-				tankBody.transform.RotateAround( rotationPoint.transform.position + tankBody.transform.right * turnRadiusMultiplier * Mathf.Sign(tempSteer), Vector3.up, steer * Mathf.Rad2Deg * Time.deltaTime * Mathf.Sign(tempSteer));
+				tankBody.transform.RotateAround( rotationPoint.transform.position + tankBody.transform.right * turnRadiusMultiplier * Mathf.Sign(tempSteer), Vector3.up, turnSpeed * Mathf.Rad2Deg * Time.deltaTime * Mathf.Sign(tempSteer));
 				
 				foreach (HoverboardWheel wl in wheels)
 				{
