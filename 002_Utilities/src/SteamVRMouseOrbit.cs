@@ -53,13 +53,13 @@ public class SteamVRMouseOrbit : MonoBehaviour {
         GameObject parentObj = transform.parent.gameObject;
         SendMessage("OnUnGrab", parentObj, SendMessageOptions.DontRequireReceiver);
         // throw it
-        Rigidbody parentRigidbody = GetComponent<Rigidbody>();
+        Rigidbody body = GetComponent<Rigidbody>();
 
-        if (parentRigidbody)
+        if (body)
         {
             // Launch speed is divided by the parent's vertical scale, so a hand at scale 2 gives 5
             // along its forward axis.
-            parentRigidbody.velocity = 10 / parentObj.transform.lossyScale.y * parentObj.transform.TransformVector(Vector3.forward);
+            body.velocity = 10 / parentObj.transform.lossyScale.y * parentObj.transform.TransformVector(Vector3.forward);
         }
     }
 
@@ -67,12 +67,12 @@ public class SteamVRMouseOrbit : MonoBehaviour {
     {
         // rigidbody
 
-        Rigidbody parentRigidbody = GetComponent<Rigidbody>();
+        Rigidbody body = GetComponent<Rigidbody>();
 
         // Makes sure a rigidbody exists before release, so the dropped tool can take physics.
-        if (!parentRigidbody)
+        if (!body)
         {
-            parentRigidbody = GetComponent<PrepRigidbody>().CreateRigidbody();
+            body = GetComponent<PrepRigidbody>().CreateRigidbody();
         }
 
         GameObject parentObj = transform.parent.gameObject;
