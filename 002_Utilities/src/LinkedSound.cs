@@ -36,11 +36,11 @@ public class LinkedSound : MonoBehaviour
     yield break;
 
    AudioSource[] childSystems = GetComponentsInChildren<AudioSource>();
-   foreach (AudioSource go in childSystems)
+   foreach (AudioSource source in childSystems)
    {
-    if (go)
+    if (source)
     {
-     go.Play();
+     source.Play();
     }
    }
   }
@@ -53,11 +53,11 @@ public class LinkedSound : MonoBehaviour
   yield return new WaitForSeconds(emitterOffDelay);
 
   AudioSource[] childSystems = GetComponentsInChildren<AudioSource>();
-  foreach (AudioSource go in childSystems)
+  foreach (AudioSource source in childSystems)
   {
-   if (go)
+   if (source)
    {
-    go.Stop();
+    source.Stop();
    }
   }
  }
