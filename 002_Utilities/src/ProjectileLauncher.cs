@@ -108,7 +108,7 @@ public class ProjectileLauncher : MonoBehaviour {
 		if (!canOn)
 			return;
 		// The prefab's own world pose is used as the muzzle position.
-		projectile = (GameObject)Instantiate(projectilePrefab, projectilePrefab.transform.position, projectilePrefab.transform.rotation);
+		projectile = Instantiate(projectilePrefab, projectilePrefab.transform.position, projectilePrefab.transform.rotation);
 		// lossyScale is copied because the clone has no parent and would otherwise lose the scale
 		// it inherits in the scene.
 		projectile.transform.localScale = projectilePrefab.transform.lossyScale;
