@@ -15,7 +15,7 @@ public class BackRest : MonoBehaviour
 		// rigidbody freezes are lifted so it can be removed freely.
 		if (distate == DisassembleState.Disassembled)
 		{
-			var disassemble = GetComponent<Disassemble>() as Disassemble;
+			var disassemble = GetComponent<Disassemble>();
 			if (disassemble)
 			{
 				disassemble.rotationMandatory = false;
@@ -23,7 +23,7 @@ public class BackRest : MonoBehaviour
 				disassemble.rotationAngle = 0;
 				disassemble.disassembleOnExceedConstraint = true;
 			}
-			var prepRigidbody = GetComponent<PrepRigidbody>() as PrepRigidbody;
+			var prepRigidbody = GetComponent<PrepRigidbody>();
 			if (prepRigidbody)
 			{
 				prepRigidbody.freezePosition[0] = false;

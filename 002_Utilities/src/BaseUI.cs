@@ -48,7 +48,7 @@ public class BaseUI : MonoBehaviour {
 			print("Warning: MusicPlayer not found");
 			return;
 		}
-		var musicPlayer = (MusicPlayer)musicPlayerGameObj.GetComponent<MusicPlayer>();
+		var musicPlayer = musicPlayerGameObj.GetComponent<MusicPlayer>();
 		musicPlayer.Pause();
 	}
 
@@ -58,7 +58,7 @@ public class BaseUI : MonoBehaviour {
 			print("Warning: MusicPlayer not found");
 			return;
 		}
-		var musicPlayer = (MusicPlayer)musicPlayerGameObj.GetComponent<MusicPlayer>();
+		var musicPlayer = musicPlayerGameObj.GetComponent<MusicPlayer>();
 		musicPlayer.Play();
 	}
 
@@ -66,7 +66,7 @@ public class BaseUI : MonoBehaviour {
 		// Destroy takes effect at the end of the frame, so the rest of this method still runs. The
 		// new screen gets no back link.
 		Destroy(gameObject);
-		GameObject go = Instantiate(newGui, Vector3.zero, Quaternion.identity) as GameObject;
+		GameObject go = Instantiate(newGui, Vector3.zero, Quaternion.identity);
 		go.SendMessage("InitGUI", null, SendMessageOptions.DontRequireReceiver);
 		go.SetActive(true);
 
@@ -85,7 +85,7 @@ public class BaseUI : MonoBehaviour {
 		if(oldGui) {
 			oldGui.SetActive(false);
 		}
-		GameObject go = Instantiate(newGui, Vector3.zero, Quaternion.identity) as GameObject;
+		GameObject go = Instantiate(newGui, Vector3.zero, Quaternion.identity);
 		go.SendMessage("InitGUI", null, SendMessageOptions.DontRequireReceiver);
 		// The prefab root must have a BaseUI, or this line throws.
 		go.GetComponent<BaseUI>().previousGui = oldGui;

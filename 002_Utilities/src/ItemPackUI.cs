@@ -10,7 +10,7 @@ public class ItemPackUI : BaseUI {
 	/// Loads the chosen level behind a loading screen, as LevelUI.OnReload does.
 	/// </summary>
 	public void OnLoadLevel(string levelName) {
-		GameObject loadingScreenObj = (GameObject)Instantiate(loadingScreen, Vector3.zero, Quaternion.identity);
+		GameObject loadingScreenObj = Instantiate(loadingScreen, Vector3.zero, Quaternion.identity);
 		LoadingUI loadingUI = loadingScreenObj.GetComponent<LoadingUI>();
 		loadingUI.SetLoadingLevel(levelName);
 		loadingUI.PushActiveGUI(gameObject, loadingScreenObj);

@@ -18,7 +18,7 @@ public class LinkedAnimator : MonoBehaviour {
 	{
 		foreach ( GameObject go in listeners )
 		{
-			if ( go != (GameObject)null )
+			if ( go != null )
 		    	go.SendMessage( "OnLinkedAnimate", var1, SendMessageOptions.DontRequireReceiver );
 		}
 	}

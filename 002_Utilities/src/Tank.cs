@@ -505,7 +505,7 @@ public class Tank : MonoBehaviour
 			tempGunAnim.Play ("GunBarrelFire");
 			// Effect and projectile templates are cloned at their own scene pose, so they follow
 			// the gun. Clones are activated explicitly.
-			GameObject tempExp = Instantiate (gunExplosion, gunExplosion.transform.position, gunExplosion.transform.rotation) as GameObject;
+			GameObject tempExp = Instantiate (gunExplosion, gunExplosion.transform.position, gunExplosion.transform.rotation);
 			tempExp.SetActive(true);
 			tempExp.GetComponent<ParticleSystem>().Play();
 			
@@ -516,7 +516,7 @@ public class Tank : MonoBehaviour
 			isFiring = true;
 			if (projectilePrefab)
 			{
-				GameObject tempBullet = Instantiate (projectilePrefab, projectilePrefab.transform.position, projectilePrefab.transform.rotation) as GameObject;
+				GameObject tempBullet = Instantiate (projectilePrefab, projectilePrefab.transform.position, projectilePrefab.transform.rotation);
 				// lossyScale is copied because the clone has no parent, so its world size matches
 				// the template.
 				tempBullet.transform.localScale = projectilePrefab.transform.lossyScale;
