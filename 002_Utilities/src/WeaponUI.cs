@@ -83,8 +83,7 @@ public class WeaponUI : BaseUI
         // The field is replaced by a scene copy. Later Destroy calls then target the copy, not the
         // referenced object.
         loadingScreen.SetActive(true);
-		var newLoadingScreen = Instantiate (loadingScreen, Vector3.zero, Quaternion.identity);
-		loadingScreen = newLoadingScreen;
+		loadingScreen = Instantiate (loadingScreen, Vector3.zero, Quaternion.identity);
         // Preloading fills the last tenth of the bar, from 0.9 to 1.0.
         loadingScreen.GetComponent<LoadingUI>().progress = preloadProgress;
         loadingScreen.GetComponent<LoadingUI>().useOwnProgress = true;
