@@ -181,8 +181,8 @@ public class Submarine : MonoBehaviour {
 			waterFog.ClearSubColliders();
 			GetComponent<Buoyancy>().enabled = false;
 			if(GetComponent<Rigidbody>() == null) {
-				PrepRigidbody rbody = GetComponent<PrepRigidbody>();
-				if(rbody != null) rbody.CreateRigidbody();
+				PrepRigidbody prep = GetComponent<PrepRigidbody>();
+				if(prep != null) prep.CreateRigidbody();
 			}
 			foreach(GameObject bubble in bubbles) {
 				bubble.SetActive(true);
@@ -270,11 +270,11 @@ public class Submarine : MonoBehaviour {
 			if(Mathf.Abs(leftThrottle) > 0 || Mathf.Abs(rightThrottle) > 0 || Mathf.Abs(dive) > 0) {
 				Rigidbody rigidbody = GetComponent<Rigidbody>();
 				if(rigidbody == null) {
-					PrepRigidbody rbody = GetComponent<PrepRigidbody>();		
+					PrepRigidbody prep = GetComponent<PrepRigidbody>();		
 					// Without an existing Rigidbody or a PrepRigidbody nothing can be pushed, so
 					// the whole step is skipped.
-					if(rbody == null) return;
-					rigidbody = rbody.CreateRigidbody();
+					if(prep == null) return;
+					rigidbody = prep.CreateRigidbody();
 				}
 				if(!rigidbody.isKinematic) {
 					if(isGrounded) {
