@@ -219,11 +219,11 @@ public class VRMouseOrbit : MonoBehaviour {
 		StraightEye3D ();
 		StrafeCamera ();
 
-		Ray ray2 = new Ray(transform.position, transform.forward);
-		RaycastHit hit2 = new RaycastHit();
-		if (Physics.Raycast(ray2, out hit2, 1000f)) {
-			GameObject gazedAtObject = hit2.collider.gameObject;
-			reticle.OnGazeStart(Camera.main, gazedAtObject, hit2.point, false);
+		Ray gazeRay = new Ray(transform.position, transform.forward);
+		RaycastHit gazeHit = new RaycastHit();
+		if (Physics.Raycast(gazeRay, out gazeHit, 1000f)) {
+			GameObject gazedAtObject = gazeHit.collider.gameObject;
+			reticle.OnGazeStart(Camera.main, gazedAtObject, gazeHit.point, false);
 		} else {
 			reticle.OnGazeExit(Camera.main, null);
 		}
