@@ -139,7 +139,7 @@ public class Bomb : MonoBehaviour
         {
             // Each explosion spawns at explosionPos in world space, scaled by the bomb's world
             // scale times explosionScale; (2,2,2) times (1,0.5,1) gives (2,1,2).
-            bombExplosionClone = (GameObject)Instantiate(bombExplosion.explosion, transform.TransformPoint(explosionPos), bombExplosion.explosion.transform.localRotation);
+            bombExplosionClone = Instantiate(bombExplosion.explosion, transform.TransformPoint(explosionPos), bombExplosion.explosion.transform.localRotation);
             if (cleanupBomb) bombExplosionClone.transform.SetParent(cleanupBomb.transform);
             bombExplosionClone.transform.localScale = Vector3.Scale(transform.lossyScale, explosionScale);
             if (bombExplosion.delay > 0)

@@ -493,7 +493,7 @@ public class LevelUI : BaseUI
         {
             print("Bomb");
     	    // Only one bomb exists at a time; once activeBomb is set, later presses go to Bomb().
-    	    activeBomb = (GameObject) Instantiate(bombPrefab, bombPosition, bombPrefab.transform.rotation);
+    	    activeBomb = Instantiate(bombPrefab, bombPosition, bombPrefab.transform.rotation);
     		activeBomb.SetActive(true);
 
             // A separate non-convex collider on the ConcaveRehit layer copies the bomb mesh,
@@ -539,7 +539,7 @@ public class LevelUI : BaseUI
         completePanel.SetActive(false);
         isComplete = false;
         // The current scene is reloaded through a loading screen that returns to the main menu.
-        GameObject loadingScreenObj = (GameObject)Instantiate(loadingScreen, Vector3.zero, Quaternion.identity);
+        GameObject loadingScreenObj = Instantiate(loadingScreen, Vector3.zero, Quaternion.identity);
         LoadingUI loadingUI = loadingScreenObj.GetComponent<LoadingUI>();
         loadingUI.SetLoadingLevel(SceneManager.GetActiveScene().name);
         loadingUI.previousGui = mainMenu;
@@ -672,7 +672,7 @@ public class LevelUI : BaseUI
 
     public void SwitchToPreview(string itemTitle, string productId, ItemPackImage[] previewImages)
     {
-        GameObject previewUIObj = (GameObject)Instantiate(itemPreview, Vector3.zero, Quaternion.identity);
+        GameObject previewUIObj = Instantiate(itemPreview, Vector3.zero, Quaternion.identity);
         ItemPreviewUI previewUI = previewUIObj.GetComponent<ItemPreviewUI>();
         previewUI.productId = productId;
         previewUI.itemTitle = itemTitle;

@@ -341,7 +341,7 @@ public class SettingsUI : BaseUI {
 
 	protected void SwitchToPreview(string itemTitle, string productId, ItemPackImage[] previewImages) {
 		// instantiate and prepare the item preview UI
-		GameObject itemPreviewGo = (GameObject)Instantiate(itemPreview, Vector3.zero, Quaternion.identity);
+		GameObject itemPreviewGo = Instantiate(itemPreview, Vector3.zero, Quaternion.identity);
 		ItemPreviewUI itemPreviewUI = itemPreviewGo.GetComponent<ItemPreviewUI>();
 		itemPreviewUI.productId = productId;
 		itemPreviewUI.itemTitle = itemTitle;

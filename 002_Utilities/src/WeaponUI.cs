@@ -428,7 +428,7 @@ public class WeaponUI : BaseUI
 
     void SwitchToPreview(string itemTitle, string productTag, ItemPackImage[] previewImages)
     {
-        GameObject itemPreview2 = Instantiate(itemPreview, Vector3.zero, Quaternion.identity) as GameObject;
+        GameObject itemPreview2 = Instantiate(itemPreview, Vector3.zero, Quaternion.identity);
         ItemPreviewUI iPreview = itemPreview2.GetComponent<ItemPreviewUI>();
         iPreview.productId = ProductId.GetProductId(productTag);
         iPreview.itemTitle = itemTitle;
