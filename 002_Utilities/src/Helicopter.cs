@@ -315,8 +315,7 @@ public class Helicopter : MonoBehaviour {
 			// disassemble helicopter
 			Disassemble dis = (Disassemble)GetComponent(typeof(Disassemble));
 			if(dis) {
-				// Disassemble is called twice; the shown code does not reveal why a single call is
-				// not enough.
+				// Called twice, so the part advances two disassemble steps in one call.
 				dis.OnDisassemble();
 				dis.OnDisassemble();
 			}
