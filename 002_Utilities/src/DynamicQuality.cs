@@ -91,10 +91,10 @@ public class DynamicQuality : MonoBehaviour
 					// looks up the name with Type.GetType, else as an engine type ("Light" is
 					// UnityEngine.Light). Components that are neither a Behaviour nor a Renderer are
 					// left as they are.
-					Component[] nlc = item.recursive ? target.GetComponentsInChildren (comp ? comp.GetType () : (System.Type.GetType (item.component) ?? typeof(GameObject).Assembly.GetType ("UnityEngine." + item.component))) : new Component[] {comp};
-					foreach (Component nl in nlc) {
-						Behaviour behaviour = nl as Behaviour;
-						Renderer renderer = nl as Renderer;
+					Component[] targetComponents = item.recursive ? target.GetComponentsInChildren (comp ? comp.GetType () : (System.Type.GetType (item.component) ?? typeof(GameObject).Assembly.GetType ("UnityEngine." + item.component))) : new Component[] {comp};
+					foreach (Component targetComponent in targetComponents) {
+						Behaviour behaviour = targetComponent as Behaviour;
+						Renderer renderer = targetComponent as Renderer;
 						if (behaviour) {
 							behaviour.enabled = true;
 						} else if (renderer) {
@@ -109,10 +109,10 @@ public class DynamicQuality : MonoBehaviour
 					target.SetActive (false);
 				} else {
 					Component comp = target.GetComponent (item.component);
-					Component[] nlc = item.recursive ? target.GetComponentsInChildren (comp ? comp.GetType () : (System.Type.GetType (item.component) ?? typeof(GameObject).Assembly.GetType ("UnityEngine." + item.component))) : new Component[] {comp};
-					foreach (Component nl in nlc) {
-						Behaviour behaviour = nl as Behaviour;
-						Renderer renderer = nl as Renderer;
+					Component[] targetComponents = item.recursive ? target.GetComponentsInChildren (comp ? comp.GetType () : (System.Type.GetType (item.component) ?? typeof(GameObject).Assembly.GetType ("UnityEngine." + item.component))) : new Component[] {comp};
+					foreach (Component targetComponent in targetComponents) {
+						Behaviour behaviour = targetComponent as Behaviour;
+						Renderer renderer = targetComponent as Renderer;
 						if (behaviour) {
 							behaviour.enabled = false;
 						} else if (renderer) {
@@ -124,22 +124,22 @@ public class DynamicQuality : MonoBehaviour
 		} else if (item.qualityAction == "SetProperty") {
 			foreach (GameObject target in item.targets) {
 				Component comp = target.GetComponent (item.component);
-				Component[] nlc = item.recursive ? target.GetComponentsInChildren (comp ? comp.GetType () : (System.Type.GetType (item.component) ?? typeof(GameObject).Assembly.GetType ("UnityEngine." + item.component))) : new Component[] {comp};
-				foreach (Component nl in nlc) {
-					PropertyInfo prop = nl.GetType ().GetProperty (item.variableName);
+				Component[] targetComponents = item.recursive ? target.GetComponentsInChildren (comp ? comp.GetType () : (System.Type.GetType (item.component) ?? typeof(GameObject).Assembly.GetType ("UnityEngine." + item.component))) : new Component[] {comp};
+				foreach (Component targetComponent in targetComponents) {
+					PropertyInfo prop = targetComponent.GetType ().GetProperty (item.variableName);
 					// variableValue is parsed to match bool, float or int, and float.Parse reads
 					// a dot as the decimal separator whatever the locale. Any other type takes
 					// variableObject.
 					if (prop.PropertyType == typeof(bool)) {
-						prop.SetValue (nl, bool.Parse (item.variableValue), null);
+						prop.SetValue (targetComponent, bool.Parse (item.variableValue), null);
 					} else if (prop.PropertyType == typeof(float)) {
-						prop.SetValue (nl, float.Parse (item.variableValue, System.Globalization.CultureInfo.InvariantCulture), null);
+						prop.SetValue (targetComponent, float.Parse (item.variableValue, System.Globalization.CultureInfo.InvariantCulture), null);
 					} else if (prop.PropertyType == typeof(int)) {
-						prop.SetValue (nl, int.Parse (item.variableValue), null);
+						prop.SetValue (targetComponent, int.Parse (item.variableValue), null);
 					} else if (prop.PropertyType == typeof(string)) {
-						prop.SetValue (nl, item.variableValue, null);
+						prop.SetValue (targetComponent, item.variableValue, null);
 					} else {
-						prop.SetValue (nl, item.variableObject, null);
+						prop.SetValue (targetComponent, item.variableObject, null);
 					}
 				}
 			}
@@ -155,19 +155,19 @@ public class DynamicQuality : MonoBehaviour
 		} else if (item.qualityAction == "SetField") {
 			foreach (GameObject target in item.targets) {
 				Component comp = target.GetComponent (item.component);
-				Component[] nlc = item.recursive ? target.GetComponentsInChildren (comp ? comp.GetType () : (System.Type.GetType (item.component) ?? typeof(GameObject).Assembly.GetType ("UnityEngine." + item.component))) : new Component[] {comp};
-				foreach (Component nl in nlc) {
-					FieldInfo field = nl.GetType ().GetField (item.variableName);
+				Component[] targetComponents = item.recursive ? target.GetComponentsInChildren (comp ? comp.GetType () : (System.Type.GetType (item.component) ?? typeof(GameObject).Assembly.GetType ("UnityEngine." + item.component))) : new Component[] {comp};
+				foreach (Component targetComponent in targetComponents) {
+					FieldInfo field = targetComponent.GetType ().GetField (item.variableName);
 					if (field.FieldType == typeof(bool)) {
-						field.SetValue (nl, bool.Parse (item.variableValue));
+						field.SetValue (targetComponent, bool.Parse (item.variableValue));
 					} else if (field.FieldType == typeof(float)) {
-						field.SetValue (nl, float.Parse (item.variableValue, System.Globalization.CultureInfo.InvariantCulture));
+						field.SetValue (targetComponent, float.Parse (item.variableValue, System.Globalization.CultureInfo.InvariantCulture));
 					} else if (field.FieldType == typeof(int)) {
-						field.SetValue (nl, int.Parse (item.variableValue));
+						field.SetValue (targetComponent, int.Parse (item.variableValue));
 					} else if (field.FieldType == typeof(string)) {
-						field.SetValue (nl, item.variableValue);
+						field.SetValue (targetComponent, item.variableValue);
 					} else {
-						field.SetValue (nl, item.variableObject);
+						field.SetValue (targetComponent, item.variableObject);
 					}
 				}
 			}
@@ -181,12 +181,12 @@ public class DynamicQuality : MonoBehaviour
 		} else if (item.qualityAction == "CallMethod") {
 			foreach (GameObject target in item.targets) {
 				Component comp = target.GetComponent (item.component);
-				Component[] nlc = item.recursive ? target.GetComponentsInChildren (comp ? comp.GetType () : (System.Type.GetType (item.component) ?? typeof(GameObject).Assembly.GetType ("UnityEngine." + item.component))) : new Component[] {comp};
-				foreach (Component nl in nlc) {
-					MethodInfo method = nl.GetType ().GetMethod (item.variableName);
+				Component[] targetComponents = item.recursive ? target.GetComponentsInChildren (comp ? comp.GetType () : (System.Type.GetType (item.component) ?? typeof(GameObject).Assembly.GetType ("UnityEngine." + item.component))) : new Component[] {comp};
+				foreach (Component targetComponent in targetComponents) {
+					MethodInfo method = targetComponent.GetType ().GetMethod (item.variableName);
 					// Only parameterless instance methods are invoked.
 					if (method.GetParameters().Length == 0) {
-						method.Invoke (nl, new object[] { });
+						method.Invoke (targetComponent, new object[] { });
 					}
 				}
 			}
