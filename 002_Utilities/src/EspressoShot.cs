@@ -25,7 +25,7 @@ public class EspressoShot : MonoBehaviour {
 	public bool				isOn;
 	private bool			disassembled;
 	
-	private Disassemble portafilterTarget0;
+	private Disassemble activePortafilter;
 	
 	private AudioSource pumpAudioSrc;
 	
@@ -90,13 +90,13 @@ public class EspressoShot : MonoBehaviour {
 			// and the second disassembled, target 0 is used; with none disassembled, the last one
 			// is used.
 			for ( int idx = 0 ; idx < portafilterTargets.Length ; idx ++ ) {
-				portafilterTarget0 = portafilterTargets[idx];
+				activePortafilter = portafilterTargets[idx];
 				if ( idx < portafilterTargets.Length - 1 && portafilterTargets[idx + 1].GetDisassembled() )
 					break;
 			}
 		}
 		
-		ParticleSystem[] emitters2 = portafilterTarget0.GetComponentsInChildren<ParticleSystem>();
+		ParticleSystem[] emitters2 = activePortafilter.GetComponentsInChildren<ParticleSystem>();
 		foreach ( ParticleSystem emitter in emitters2 ) {
 			if ( isOn )
 				emitter.Play();
@@ -141,7 +141,7 @@ public class EspressoShot : MonoBehaviour {
 		currentTime = 0f;
 		isOn = false;
 		
-		ParticleSystem[] emitters3 = portafilterTarget0.GetComponentsInChildren<ParticleSystem>();
+		ParticleSystem[] emitters3 = activePortafilter.GetComponentsInChildren<ParticleSystem>();
 		foreach ( ParticleSystem emitter in emitters3 ) {
 			emitter.Stop();
 		}

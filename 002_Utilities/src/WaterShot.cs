@@ -19,7 +19,7 @@ public class WaterShot: MonoBehaviour
     bool shootWater;
 	bool canOn = true;
 	
-	private Disassemble portafilterTarget0;
+	private Disassemble activePortafilter;
 	
 	private AudioSource pumpAudioSrc;
     // Use this for initialization
@@ -136,7 +136,7 @@ public class WaterShot: MonoBehaviour
 			
 			for (int i = 0; i < portafilterTargets.Length; i++)
 			{
-				portafilterTarget0 = portafilterTargets[i];
+				activePortafilter = portafilterTargets[i];
 				if (i < portafilterTargets.Length-1)
 				{
 					if (portafilterTargets[i+1].GetDisassembled())
@@ -145,7 +145,7 @@ public class WaterShot: MonoBehaviour
 			}
 		}
 		
-        particleSystems = portafilterTarget0.gameObject.GetComponentsInChildren<ParticleSystem>();
+        particleSystems = activePortafilter.gameObject.GetComponentsInChildren<ParticleSystem>();
 		foreach (ParticleSystem ps in particleSystems)
 		{
 			if (ps.name == emitterName)
